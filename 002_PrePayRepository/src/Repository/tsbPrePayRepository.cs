@@ -8,7 +8,7 @@ using System.Data.SqlClient;
 
 namespace PrePay.Repository
 {
-    public class tsbPrePayRepository : GenericADORepository<tsbPrePay>, IDisposable
+    public class tsbPrePayRepository : GenericADORepository<tsbPrePay>, PrePay.Interface.Repository.ItsbPrePayRepository, IDisposable
     {
 
         public tsbPrePayRepository(string pConnectionString, string pProviderName)
