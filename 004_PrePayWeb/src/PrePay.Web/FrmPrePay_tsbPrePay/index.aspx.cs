@@ -212,7 +212,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             else SearchValue.Add("BtsbYear", Session["default_Year"].ToString());
             // 執行搜尋
             Int32 dataCount = 0; //回傳資料的總筆數
-            _PrePaytsbPrePay = _PrePaytsbPrePayService.SelectDataWithSearchByPage(SearchValue, "AtsbApplyWordNum DESC , CtsbPrePayNo DESC  ", PageBar.PageIndex, PageBar.PageSize, ref dataCount);
+            _PrePaytsbPrePay = _PrePaytsbPrePayService.SelectDataWithSearchByPage(SearchValue, "AtsbApplyWordNum DESC , CtsbPrePayNo DESC  ", PageBar.PageIndex, PageBar.PageSize, out dataCount);
 
             // 分頁設置
             PageBar.ItemsCount = dataCount;
