@@ -33,7 +33,23 @@ namespace MyLibrary
 
         public static void SetControlsEnable(this Control pContainer, string pControlID, bool pEnable)
         {
+            SetEnable(pContainer.FindControl(pControlID), pEnable);
+        }
+
+        /// <summary>容器內所有輸入控制項一起啟用或停用</summary>
+        public static void SetControlsEnable(this Control pContainer, bool pEnable)
+        {
+            foreach (Control c in InputControls(pContainer)) SetEnable(c, pEnable);
+        }
+
+        public static void SetControlVisible(this Control pContainer, string pControlID, bool pVisible)
+        {
             Control c = pContainer.FindControl(pControlID);
+            if (c != null) c.Visible = pVisible;
+        }
+
+        private static void SetEnable(Control c, bool pEnable)
+        {
             if (c is WebControl) ((WebControl)c).Enabled = pEnable;
             else if (c is HtmlControl) ((HtmlControl)c).Disabled = !pEnable;
         }
