@@ -16,7 +16,8 @@ pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null; true' EXIT
 
 python3 stubs/sqlserver/server.py --port $DB_PORT --data "$RUN/data" \
-  --db "TSB=$ROOT/database/schema.sql,$ROOT/stubs/sqlserver/sample.sql" > "$RUN/sqlserver.log" 2>&1 &
+  --db "TSB=$ROOT/database/schema.sql,$ROOT/stubs/sqlserver/sample.sql" --db "OldAcc=$ROOT/stubs/sqlserver/oldacc.sql" \
+  > "$RUN/sqlserver.log" 2>&1 &
 pids+=($!)
 for _ in $(seq 100); do grep -q listening "$RUN/sqlserver.log" && break; sleep 0.2; done
 grep -q listening "$RUN/sqlserver.log" || { cat "$RUN/sqlserver.log"; exit 1; }
