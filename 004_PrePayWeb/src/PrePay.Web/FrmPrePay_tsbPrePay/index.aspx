@@ -67,6 +67,7 @@
                 <asp:TemplateField HeaderText="審核日期">
                     <ItemTemplate><span class="passDate"><%# PassDateFormat(Eval("CtsbPassDTime") + "", Eval("CtsbPassFlag") + "") %></span></ItemTemplate>
                 </asp:TemplateField>
+                <asp:BoundField DataField="CtsbPassUser" HeaderText="審核人" />
             </Columns>
         </asp:GridView>
         <asp:Panel ID="divPagination" runat="server" />
