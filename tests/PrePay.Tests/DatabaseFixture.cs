@@ -29,16 +29,19 @@ namespace PrePay.Tests
             AutoMapper.Mapper.AddProfile(new PrePay.Interface.AutoMapperProfile.tsbPrePayProfile());
         }
 
-        public string ConnectionString(string database)
+        public string ConnectionString(string database) { return ConnectionString(Port, database); }
+
+        public static string ConnectionString(int port, string database)
         {
-            return "Data Source=127.0.0.1," + Port + ";Initial Catalog=" + database + ";User ID=sa;Password=sa;Encrypt=false";
+            return "Data Source=127.0.0.1," + port + ";Initial Catalog=" + database + ";User ID=sa;Password=sa;Encrypt=false";
         }
 
         public static Process StartServer(int port, string dataDir)
         {
             var psi = new ProcessStartInfo("python3", string.Join(" ", new[] {
                 Q(Path.Combine(Root, "stubs/sqlserver/server.py")), "--port", port.ToString(), "--data", Q(dataDir),
-                "--db", Q("TSB=" + Path.Combine(Root, "database/schema.sql") + "," + Path.Combine(Root, "tests/data/rows.sql")) }))
+                "--db", Q("TSB=" + Path.Combine(Root, "database/schema.sql") + "," + Path.Combine(Root, "tests/data/rows.sql")),
+                "--db", Q("OldAcc=" + Path.Combine(Root, "stubs/sqlserver/oldacc.sql")) }))
             { UseShellExecute = false, RedirectStandardOutput = true };
             var p = Process.Start(psi);
             string line;
@@ -57,9 +60,11 @@ namespace PrePay.Tests
             }
         }
 
-        public object Scalar(string sql)
+        public object Scalar(string sql, string database = "TSB") { return Query(ConnectionString(database), sql); }
+
+        public static object Query(string connectionString, string sql)
         {
-            using (var conn = new SqlConnection(ConnectionString("TSB")))
+            using (var conn = new SqlConnection(connectionString))
             {
                 conn.Open();
                 return new SqlCommand(sql, conn).ExecuteScalar();

@@ -20,15 +20,19 @@ namespace PrePay.Tests
         private readonly string _run = Path.Combine(Path.GetTempPath(), "prepay-web-" + Guid.NewGuid().ToString("N"));
         private readonly List<Process> _processes = new List<Process>();
         private readonly string _nginxArgs;
+        private readonly int _dbPort = DatabaseFixture.FreePort();
         public string BaseUrl { get; private set; }
 
-        public WebFixture()
+        public WebFixture() : this(new string[0]) { }
+
+        /// <summary>The web program with web.config's appSettings changed: key, value, key, value …</summary>
+        protected WebFixture(params string[] appSettings)
         {
             string root = DatabaseFixture.Root, webRoot = Path.Combine(_run, "web");
-            int dbPort = DatabaseFixture.FreePort(), fcgiPort = DatabaseFixture.FreePort(), webPort = DatabaseFixture.FreePort();
+            int fcgiPort = DatabaseFixture.FreePort(), webPort = DatabaseFixture.FreePort();
             Directory.CreateDirectory(Path.Combine(_run, "data"));
-            _processes.Add(DatabaseFixture.StartServer(dbPort, Path.Combine(_run, "data")));
-            using (var conn = new SqlConnection("Data Source=127.0.0.1," + dbPort + ";Initial Catalog=TSB;User ID=sa;Password=sa;Encrypt=false"))
+            _processes.Add(DatabaseFixture.StartServer(_dbPort, Path.Combine(_run, "data")));
+            using (var conn = new SqlConnection(DatabaseFixture.ConnectionString(_dbPort, "TSB")))
             {
                 conn.Open();
                 new SqlCommand(File.ReadAllText(Path.Combine(root, "tests/data/web.sql")), conn).ExecuteNonQuery();
@@ -38,7 +42,10 @@ namespace PrePay.Tests
                 throw new InvalidOperationException("the web root has no bin/: build 004_PrePayWeb/PrePay.Web.csproj first");
             Copy(Path.Combine(root, "004_PrePayWeb/src/PrePay.Web"), webRoot);
             string config = Path.Combine(webRoot, "web.config");
-            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"127\.0\.0\.1,\d+", "127.0.0.1," + dbPort));
+            string text = Regex.Replace(File.ReadAllText(config), @"127\.0\.0\.1,\d+", "127.0.0.1," + _dbPort);
+            for (int i = 0; i < appSettings.Length; i += 2)
+                text = Regex.Replace(text, "key=\"" + appSettings[i] + "\" value=\"[^\"]*\"", "key=\"" + appSettings[i] + "\" value=\"" + appSettings[i + 1] + "\"");
+            File.WriteAllText(config, text);
             _processes.Add(Process.Start(new ProcessStartInfo("fastcgi-mono-server4",
                 "--applications=/:" + webRoot + " --socket=tcp:127.0.0.1:" + fcgiPort) { UseShellExecute = false }));
             string nginxConf = Path.Combine(_run, "nginx.conf");
@@ -53,6 +60,12 @@ namespace PrePay.Tests
                 try { new Browser(this).Get("/Login.aspx"); break; }
                 catch (WebException) { if (i > 100) throw; System.Threading.Thread.Sleep(300); }
             }
+        }
+
+        /// <summary>Runs a query on the web program's database (TSB, or the old accounting system's OldAcc).</summary>
+        public object Scalar(string sql, string database = "TSB")
+        {
+            return DatabaseFixture.Query(DatabaseFixture.ConnectionString(_dbPort, database), sql);
         }
 
         private static void Copy(string from, string to)
@@ -86,6 +99,8 @@ namespace PrePay.Tests
         public Browser(WebFixture web) { _web = web; }
 
         public string Get(string path) { return Send(path, null); }
+
+        public string Post(string path, string form) { return Send(path, form); }
 
         public string Login(string year, string user, string unit)
         {
