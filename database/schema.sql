@@ -278,3 +278,76 @@ CREATE TABLE sysMenu (
     mnuMode               nvarchar(200)  NULL,
     PRIMARY KEY (PK_MnuNo)
 );
+
+-- 支付傳票 (vouchers of a pre-payment line's payment: acpPayNo = tsbPrePayDtl.tsbPayNoMapping,
+-- acmNo1 = the decision line's 支付書編號 tsbDecideDtl.acmNo1, or its tsbDecideSeq when it has none)
+CREATE TABLE acpPayVisa (
+    acmYear               int            NOT NULL,
+    acmNo                 int            NOT NULL,
+    acmNo1                int            NOT NULL,
+    acpPayYear            int            NOT NULL,
+    acpPayNo              int            NOT NULL,
+    acpApplySeq           int            NOT NULL,
+    acpDecideSeq          int            NOT NULL,
+    acvExchNo             nvarchar(20)   NULL,
+    acvExchDate           datetime       NULL,
+    acvMoney              money          NULL,
+    PRIMARY KEY (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, acpApplySeq, acpDecideSeq)
+);
+
+-- 核銷沖抵 (expenses offset against a pre-payment line's payment)
+CREATE TABLE acpPayoffset (
+    acmYear               int            NOT NULL,
+    acmNo                 int            NOT NULL,
+    acpPayYear            int            NOT NULL,
+    acpPayNo              int            NOT NULL,
+    acpApplySeq           int            NOT NULL,
+    acpDecideSeq          int            NOT NULL,
+    acoSeq                int            NOT NULL,
+    acoDate               datetime       NULL,
+    acoMoney              money          NULL,
+    PRIMARY KEY (acmYear, acmNo, acpPayYear, acpPayNo, acpApplySeq, acpDecideSeq, acoSeq)
+);
+
+-- 支付憑單副本 APV (one row per pre-payment line) and AP (one per payment, acpPayNo = tsbPayNoMapping, money = its
+-- lines' total): what a trigger on tsbPrePayDtl would copy for the accounting system; with UseTriggerCopy "0" the
+-- program writes them (shareFunction01.fun08)
+CREATE TABLE apvPya (
+    acmYear               int            NOT NULL,
+    acmNo                 int            NOT NULL,
+    acpPayYear            int            NOT NULL,
+    acpPayNo              int            NOT NULL,
+    pyaApplySeq           int            NOT NULL,
+    pyaDecideNo           int            NOT NULL,
+    pyaDecideSeq          int            NOT NULL,
+    pyaPrePayNo           int            NULL,
+    pyaPayeeNo            nvarchar(20)   NULL,
+    pyaPayeeName          nvarchar(100)  NULL,
+    pyaOutlayYear         int            NULL,
+    pyaOutlayCode         nvarchar(20)   NULL,
+    pyaPlanCode           nvarchar(20)   NULL,
+    pyaBgtDepCode         nvarchar(10)   NULL,
+    pyaMoney              money          NULL,
+    PRIMARY KEY (acmYear, acmNo, acpPayYear, acpPayNo, pyaApplySeq, pyaDecideNo, pyaDecideSeq)
+);
+CREATE TABLE apVPY (
+    acmYear               int            NOT NULL,
+    acmNo                 int            NOT NULL,
+    acpPayYear            int            NOT NULL,
+    acpPayNo              int            NOT NULL,
+    vpyPayeeNo            nvarchar(20)   NULL,
+    vpyPayeeName          nvarchar(100)  NULL,
+    vpyMoney              money          NULL,
+    PRIMARY KEY (acmYear, acmNo, acpPayYear, acpPayNo)
+);
+
+-- 預算 (the accounting system's budget per year, plan, outlay code and month; read by its budget-check
+-- stand-in stubs/Hosts/CheckBudget.cs)
+CREATE TABLE actBudget (
+    bgtYear               int            NOT NULL,
+    bgtPlanCode           nvarchar(20)   NOT NULL,
+    bgtOutlayCode         nvarchar(20)   NOT NULL,
+    bgtMonth              int            NOT NULL,
+    bgtMoney              money          NULL,
+    PRIMARY KEY (bgtYear, bgtPlanCode, bgtOutlayCode, bgtMonth)
+);
