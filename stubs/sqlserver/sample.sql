@@ -92,7 +92,7 @@ INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDeci
 (115, 11, 2, 1, 2, '1', 115, 3, '55667788', '財團法人老人福利基金會', 115, '0101', '3', '1', '02', 40000, 0, 40000, '補助款', '2026-03-16 00:00:00', '0202', 'B02', '1'),
 (115, 12, 1, 1, 1, '1', 115, 4, '66778899', '財團法人單親家庭扶助基金會', 115, '0201', '1', '1', '02', 70000, 0, 70000, '補助款', '2026-04-13 00:00:00', '0201', 'B02', '1');
 
--- 既有預撥 (115-1-1 no 1 and 2, 115-2-1 no 1 passed with voucher, 115-8-1 no 1)
+-- 既有預撥 (115-1-1 no 1 (voucher on its 2nd line) and 2, 115-2-1 no 1 passed with voucher, 115-8-1 no 1)
 INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbMarkDate, tsbMarkUnitNo, tsbMarkUserNo, tsbWorkUnitNo, tsbWorkUserNo, tsbMoney, tsbMemo, tsbCreateDTime, tsbCreateUser, tsbPassFlag, tsbPassDTime, tsbPassUser, tsbProdVisaKind, isEtcPayment) VALUES
 (115, 1, 1, 115, 1, '2026-02-10 10:00:00', 'A01', 'user01', 'A01', 'user01', 250000, '115年度藝文活動補助計畫第1期預撥款', '2026-02-10 10:00:00', 'user01', '0', NULL, NULL, '0', '0'),
 (115, 1, 1, 115, 2, '2026-03-16 10:00:00', 'A01', 'user01', 'A01', 'user01', 100000, '115年度藝文活動補助計畫第2期預撥款', '2026-03-16 10:00:00', 'user01', '0', NULL, NULL, '0', '0'),
@@ -100,7 +100,7 @@ INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePa
 (115, 8, 1, 115, 1, '2026-02-20 11:00:00', 'B02', 'user02', 'B02', 'user02', 180000, '115年度弱勢家庭扶助補助計畫第1期預撥款', '2026-02-20 11:00:00', 'user02', '0', NULL, NULL, '0', '0');
 INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbMemo, tsbPlanCode, tsbExchNo, tsbExchMakeDate, tsbExchPassDate, tsbBgtDepCode, tsbPayNoMapping, FK_VisaNo, FK_DetailNo) VALUES
 (115, 1, 1, 115, 1, 1, 1, '12345678', '財團法人臺灣藝文發展基金會', 115, '0201', '1', '1', '01', 100000, '115年度藝文活動補助計畫第1期預撥款', '0101', NULL, NULL, NULL, 'A01', 1, NULL, NULL),
-(115, 1, 1, 115, 1, 2, 2, '12345678', '財團法人臺灣藝文發展基金會', 115, '0202', '1', '1', '01', 150000, '115年度藝文活動補助計畫第1期預撥款', '0101', NULL, NULL, NULL, 'A01', 2, NULL, NULL),
+(115, 1, 1, 115, 1, 2, 2, '12345678', '財團法人臺灣藝文發展基金會', 115, '0202', '1', '1', '01', 150000, '115年度藝文活動補助計畫第1期預撥款', '0101', '1150000086', '2026-02-24 09:00:00', '2026-02-25 14:00:00', 'A01', 2, '1150000101-A01', 1),
 (115, 1, 1, 115, 2, 1, 1, '12345678', '財團法人臺灣藝文發展基金會', 115, '0201', '1', '1', '01', 100000, '115年度藝文活動補助計畫第2期預撥款', '0101', NULL, NULL, NULL, 'A01', 3, NULL, NULL),
 (115, 2, 1, 115, 1, 1, 1, '34567890', '財團法人文化資產保存基金會', 115, '0201', '1', '1', '01', 200000, '115年度文化資產保存補助計畫預撥款', '0102', '1150000087', '2026-03-11 09:00:00', '2026-03-12 14:00:00', 'A01', 1, '1150000102-A01', 1),
 (115, 8, 1, 115, 1, 1, 1, '11223344', '財團法人弱勢家庭關懷基金會', 115, '0201', '1', '1', '02', 180000, '115年度弱勢家庭扶助補助計畫第1期預撥款', '0201', NULL, NULL, NULL, 'B02', 1, NULL, NULL);
