@@ -16,3 +16,11 @@ INSERT INTO tsbDecide (tsbYear, tsbApplyNo, tsbDecideNo, tsbWorkUnitNo, tsbMoney
 INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbMarkDate, tsbWorkUnitNo, tsbWorkUserNo, tsbMoney, tsbMemo, tsbPassFlag, tsbPassDTime) VALUES
 (115, 21, 1, 115, 1, '2026-05-04', 'A01', 'user01', 1000, '五月預撥', '1', '2026-05-06'),
 (115, 22, 1, 115, 1, '2026-05-11', 'A01', 'user01', 1000, '五月預撥', '0', NULL);
+-- showExchNo: apply 6 (year 114, out of the 115 lists) has a pre-payment of two lines, the second with a voucher.
+INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbMoney) VALUES
+(114, 6, 1, 1, 1, '55555555', '戊協會', 4000), (114, 6, 2, 1, 2, '66666666', '己基金會', 6000);
+INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbWorkUnitNo, tsbMoney, tsbPassFlag) VALUES
+(114, 6, 1, 114, 1, 'B02', 7500, '1');
+INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeName, tsbMoney, tsbExchNo, tsbExchMakeDate, tsbExchPassDate, FK_DetailNo) VALUES
+(114, 6, 1, 114, 1, 1, 1, '戊協會', 1500, NULL, NULL, NULL, NULL),
+(114, 6, 1, 114, 1, 2, 2, '己基金會', 6000, '1140000099', '2025-03-03', '2025-03-04', 3);
