@@ -116,3 +116,8 @@ INSERT INTO tsbInspect (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecide
 (115, 2, 1, 1, 1, '1', '就地審計案件');
 INSERT INTO tsbReceipt (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbReceiveSeq, tsbReceiveDate, tsbReceiveMoney, tsbMemo) VALUES
 (115, 2, 1, 115, 1, 1, 1, 1, '2026-04-15 10:00:00', 20000, '賸餘款繳回');
+
+-- 支付傳票 of the pre-payment lines that have a voucher number (115-1-1 no 1 line 2, 115-2-1 no 1)
+INSERT INTO acpPayVisa (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, acpApplySeq, acpDecideSeq, acvExchNo, acvExchDate, acvMoney) VALUES
+(115, 1, 2, 115, 2, 2, 2, '1150000086', '2026-02-24 09:00:00', 150000),
+(115, 2, 1, 115, 1, 1, 1, '1150000087', '2026-03-11 09:00:00', 200000);

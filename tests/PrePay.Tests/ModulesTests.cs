@@ -9,6 +9,7 @@ using tsbPrePayDtlT.Biz;
 using tsbPrePayDtlT.Domain.DTOs;
 using tsbPrePayT.Biz;
 using tsbPrePayT.Domain.DTOs;
+using tsbPrePayDtlDTO = tsbPrePayDtlT.Domain.DTOs.tsbPrePayDtlDTO; // not shareFunction01.tsbPrePayDtlDTO (the AP/APV copy)
 using Xunit;
 
 namespace PrePay.Tests

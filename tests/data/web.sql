@@ -24,3 +24,26 @@ INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePa
 INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeName, tsbMoney, tsbExchNo, tsbExchMakeDate, tsbExchPassDate, FK_DetailNo) VALUES
 (114, 6, 1, 114, 1, 1, 1, '戊協會', 1500, NULL, NULL, NULL, NULL),
 (114, 6, 1, 114, 1, 2, 2, '己基金會', 6000, '1140000099', '2025-03-03', '2025-03-04', 3);
+-- Modify: year 113 (outside the other tests' 115 lists), code tables of 113; decision 113-31 has two lines of payee
+-- 11111111 and one of 22222222; 113-32 has pre-payment no 1 of two lines, the second with a voucher (acpPayVisa).
+INSERT INTO codOutlayCode (codCodeVer, oulOutlayCode, oulOutlayName, oulLevel) VALUES (113, '02', '業務費', 1), (113, '0201', '一般事務費', 2), (113, '0202', '國內旅費', 2);
+INSERT INTO codPlanCode (codCodeVer, plnPlanCode, plnPlanName, plnLevel, plnLevelEnd) VALUES (113, '0101', '藝文活動補助', 2, 99);
+INSERT INTO codBgtOrigin (orgCode, orgName) VALUES ('1', '公務預算');
+INSERT INTO codAccKindName (accKind, accKindName) VALUES ('1', '經常門');
+INSERT INTO codBizName (codCodeVer, BizCode, BizName) VALUES (113, '01', '文化藝術補助');
+INSERT INTO tsbApply (tsbYear, tsbApplyNo, tsbKindNum, tsbPlanCode, tsbBgtYear, tsbApplyWordNum, tsbTrustSubsidyName, tsbPassFlag, IsTransfer) VALUES
+(113, 31, 'Case', '0101', 113, '1130000031', '甲計畫', '1', '0'), (113, 32, 'Case', '0101', 113, '1130000032', '丙計畫', '1', '0');
+INSERT INTO tsbDecide (tsbYear, tsbApplyNo, tsbDecideNo, tsbDecideDate, tsbWorkUnitNo, tsbMoney, tsbMemo, tsbPassFlag, tsbDecideFlag) VALUES
+(113, 31, 1, '2024-02-01', 'A01', 100000, '甲核定', '1', '1'), (113, 32, 1, '2024-02-02', 'A01', 50000, '丙核定', '1', '1');
+INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbPlanCode, tsbBgtDepCode) VALUES
+(113, 31, 1, 1, 1, '11111111', '甲協會', 113, '0201', '1', '1', '01', 40000, '0101', 'A01'),
+(113, 31, 2, 1, 2, '11111111', '甲協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01'),
+(113, 31, 3, 1, 3, '22222222', '乙協會', 113, '0201', '1', '1', '01', 30000, '0101', 'A01'),
+(113, 32, 1, 1, 1, '33333333', '丙協會', 113, '0201', '1', '1', '01', 20000, '0101', 'A01'),
+(113, 32, 2, 1, 2, '33333333', '丙協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01');
+INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbMarkDate, tsbWorkUnitNo, tsbWorkUserNo, tsbMoney, tsbMemo, tsbPassFlag, tsbProdVisaKind, isEtcPayment) VALUES
+(113, 32, 1, 113, 1, '2024-03-01', 'A01', 'user01', 50000, '丙預撥', '0', '0', '0');
+INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbPlanCode, tsbBgtDepCode, tsbExchNo, tsbPayNoMapping) VALUES
+(113, 32, 1, 113, 1, 1, 1, '33333333', '丙協會', 113, '0201', '1', '1', '01', 20000, '0101', 'A01', NULL, 1),
+(113, 32, 1, 113, 1, 2, 2, '33333333', '丙協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01', '1130000088', 2);
+INSERT INTO acpPayVisa (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, acpApplySeq, acpDecideSeq, acvExchNo, acvMoney) VALUES (113, 32, 2, 113, 2, 2, 2, '1130000088', 30000);

@@ -33,7 +33,7 @@
             <asp:Label ID="Label1" runat="server" Text="選取一筆：" />
             <input type="button" value="新增" onclick="openWin('Modify.aspx', '新增')" />
             <input type="button" value="修改" onclick="openWin('Modify.aspx', '修改')" />
-            <input type="button" value="檢視" onclick="openWin('Modify.aspx', '檢視')" />
+            <input type="button" value="檢視" onclick="openWin('Modify.aspx', '刪除')" />
             <input type="button" value="刪除" onclick="openWin('Modify.aspx', '刪除', '&formStatus1=Delete')" />
             <input type="button" value="傳票號碼" onclick="openWin('showExchNo.aspx')" />
             <input type="button" value="列印" onclick="openWin('PrePayPrint.aspx')" />
