@@ -88,5 +88,39 @@ namespace PrePay.Tests
             }
             Assert.Contains("無相關資料，請確認是否已登打核定資料", Open(_web, "新增", 99, 0).Html);
         }
+
+        [Fact]
+        public void Saves_a_new_pre_payment_with_a_pay_number_per_payee_edits_it_and_refuses_over_the_balance_or_the_budget()
+        {
+            Func<int, object> payNo = seq => _web.Scalar("SELECT tsbPayNoMapping FROM tsbPrePayDtl WHERE tsbYear = 113 AND tsbApplyNo = 33 AND tsbDecideSeq = " + seq);
+            var b = Open(_web, "新增", 33, 0);
+            b.Click("btnAddApplyDtl", Line(1, "44444444", "0201", "40000", "10000"));
+            b.Click("btnAddApplyDtl", Line(2, "44444444", "0202", "30000", "20000"));
+            b.Click("btnAddApplyDtl", Line(3, "55555555", "0201", "30000", "30000"));
+            _web.Scalar("INSERT INTO actBudget (bgtYear, bgtPlanCode, bgtOutlayCode, bgtMonth, bgtMoney) VALUES (113, '0101', '0201', 1, 39999)");
+            string page = b.Url;
+            b.Click("btnSave", "ddloulOutlayCode", "0201");
+            Assert.Contains("年度預算不足：計畫 0101 用途別 0201 預算 39,999 元", b.Html);
+            Assert.Null(payNo(1));
+            _web.Scalar("DELETE FROM actBudget WHERE bgtYear = 113");
+            b.Click("btnSave", "ddloulOutlayCode", "0201");
+            Assert.Contains("alert('資料更新成功！')", b.Html);
+            Assert.Equal(new object[] { 1, 1, 2 }, new[] { payNo(1), payNo(2), payNo(3) });
+
+            b = Open(_web, "修改", 33, 1);
+            Assert.Equal(new[] { "10,000", "20,000", "30,000" }, Grid(b).Select(r => r[11]));
+            b.Click("btnModifyApplyDtl", Line(2, "44444444", "0202", "30000", "25000"));
+            b.Click("btnSave", "ddloulOutlayCode", "0202");
+            Assert.Contains("alert('資料更新成功！')", b.Html);
+            Assert.Equal(65000m, _web.Scalar("SELECT tsbMoney FROM tsbPrePay WHERE tsbYear = 113 AND tsbApplyNo = 33"));
+            Assert.Equal(35000m, _web.Scalar("SELECT vpyMoney FROM apVPY WHERE acmYear = 113 AND acmNo = 33 AND acpPayNo = 1")); // AP: lines 1 and 2
+
+            b = Open(_web, "新增", 33, 1);                          // a second pre-payment: line 3 is already paid in full
+            b.Click("btnAddApplyDtl", Line(3, "55555555", "0201", "30000", "1"));
+            b.Click("btnSave", "ddloulOutlayCode", "0201");
+            Assert.Contains("核定明細號:3可用預撥餘額已超過1 元", b.Html);
+            Assert.Equal(1, _web.Scalar("SELECT COUNT(*) FROM tsbPrePay WHERE tsbYear = 113 AND tsbApplyNo = 33"));
+            Assert.Equal(3, _web.Scalar("SELECT COUNT(*) FROM apvPya WHERE acmYear = 113 AND acmNo = 33"));
+        }
     }
 }

@@ -47,3 +47,10 @@ INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPr
 (113, 32, 1, 113, 1, 1, 1, '33333333', '丙協會', 113, '0201', '1', '1', '01', 20000, '0101', 'A01', NULL, 1),
 (113, 32, 1, 113, 1, 2, 2, '33333333', '丙協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01', '1130000088', 2);
 INSERT INTO acpPayVisa (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, acpApplySeq, acpDecideSeq, acvExchNo, acvMoney) VALUES (113, 32, 2, 113, 2, 2, 2, '1130000088', 30000);
+-- Modify save: decision 113-33, two lines of payee 44444444 and one of 55555555.
+INSERT INTO tsbApply (tsbYear, tsbApplyNo, tsbKindNum, tsbPlanCode, tsbBgtYear, tsbApplyWordNum, tsbPassFlag, IsTransfer) VALUES (113, 33, 'Case', '0101', 113, '1130000033', '1', '0');
+INSERT INTO tsbDecide (tsbYear, tsbApplyNo, tsbDecideNo, tsbWorkUnitNo, tsbMoney, tsbMemo, tsbPassFlag, tsbDecideFlag) VALUES (113, 33, 1, 'A01', 100000, '戊核定', '1', '1');
+INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbPlanCode, tsbBgtDepCode) VALUES
+(113, 33, 1, 1, 1, '44444444', '戊協會', 113, '0201', '1', '1', '01', 40000, '0101', 'A01'),
+(113, 33, 2, 1, 2, '44444444', '戊協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01'),
+(113, 33, 3, 1, 3, '55555555', '己協會', 113, '0201', '1', '1', '01', 30000, '0101', 'A01');

@@ -752,11 +752,11 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                 {
                                     if (UseTriggerCopy.Equals("0"))
                                     {
-                                        shareFunction01.fun07.Update_OutlayCode_NoTrigger(item.tsbOutlayCode, item.tsbApplyNo, item.tsbYear, item.tsbApplySeq, item.tsbDecideNo, item.tsbDecideSeq);
+                                        shareFunction01.fun07.Update_OutlayCode_NoTrigger(item.tsbOutlayCode, item.tsbYear, item.tsbApplyNo, item.tsbApplySeq, item.tsbDecideNo, item.tsbDecideSeq);
                                     }
                                     else
                                     {
-                                        shareFunction01.fun07.Update_OutlayCode(item.tsbOutlayCode, item.tsbApplyNo, item.tsbYear, item.tsbApplySeq, item.tsbDecideNo, item.tsbDecideSeq);
+                                        shareFunction01.fun07.Update_OutlayCode(item.tsbOutlayCode, item.tsbYear, item.tsbApplyNo, item.tsbApplySeq, item.tsbDecideNo, item.tsbDecideSeq);
                                     }
                                 }
 
