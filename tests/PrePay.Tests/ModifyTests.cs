@@ -122,5 +122,21 @@ namespace PrePay.Tests
             Assert.Equal(1, _web.Scalar("SELECT COUNT(*) FROM tsbPrePay WHERE tsbYear = 113 AND tsbApplyNo = 33"));
             Assert.Equal(3, _web.Scalar("SELECT COUNT(*) FROM apvPya WHERE acmYear = 113 AND acmNo = 33"));
         }
+
+        [Fact]
+        public void Deletes_a_pre_payment_with_its_lines_copies_and_attachments_but_not_one_with_money_paid_back()
+        {
+            Func<string, object> count = table => _web.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + (table.StartsWith("tsb") ? "tsbYear = 113 AND tsbApplyNo" : "acmYear = 113 AND acmNo") + " = 34");
+            var b = Open(_web, "刪除", 34, 2, "&formStatus1=Delete");
+            b.Click("btnDelete");
+            Assert.Contains("已有繳回資料，請檢查：113_34_1_1_1_113_2", b.Html);
+            Assert.Equal(new object[] { 2, 3, 3, 3, 3 }, new[] { "tsbPrePay", "tsbPrePayDtl", "apvPya", "apVPY", "actPayAtt" }.Select(count));
+
+            b = Open(_web, "刪除", 34, 1, "&formStatus1=Delete");
+            b.Click("btnDelete");
+            Assert.Contains("alert('刪除成功！')", b.Html);
+            Assert.Equal(new object[] { 1, 1, 1, 1, 1 }, new[] { "tsbPrePay", "tsbPrePayDtl", "apvPya", "apVPY", "actPayAtt" }.Select(count));
+            Assert.Equal(3, _web.Scalar("SELECT acpPayNo FROM actPayAtt WHERE acmYear = 113 AND acmNo = 34"));
+        }
     }
 }

@@ -54,3 +54,22 @@ INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDeci
 (113, 33, 1, 1, 1, '44444444', '戊協會', 113, '0201', '1', '1', '01', 40000, '0101', 'A01'),
 (113, 33, 2, 1, 2, '44444444', '戊協會', 113, '0202', '1', '1', '01', 30000, '0101', 'A01'),
 (113, 33, 3, 1, 3, '55555555', '己協會', 113, '0201', '1', '1', '01', 30000, '0101', 'A01');
+-- Modify delete: decision 113-34, pre-payment 1 (two lines, pay numbers 1 and 2, with AP/APV copies and attachments)
+-- and pre-payment 2 (one line with money paid back, tsbReceipt).
+INSERT INTO tsbApply (tsbYear, tsbApplyNo, tsbKindNum, tsbPlanCode, tsbBgtYear, tsbApplyWordNum, tsbPassFlag, IsTransfer) VALUES (113, 34, 'Case', '0101', 113, '1130000034', '1', '0');
+INSERT INTO tsbDecide (tsbYear, tsbApplyNo, tsbDecideNo, tsbWorkUnitNo, tsbMoney, tsbMemo, tsbPassFlag, tsbDecideFlag) VALUES (113, 34, 1, 'A01', 50000, '庚核定', '1', '1');
+INSERT INTO tsbDecideDtl (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbPlanCode, tsbBgtDepCode) VALUES
+(113, 34, 1, 1, 1, '66666666', '庚協會', 113, '0201', '1', '1', '01', 30000, '0101', 'A01'),
+(113, 34, 2, 1, 2, '77777777', '辛協會', 113, '0202', '1', '1', '01', 20000, '0101', 'A01');
+INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbWorkUnitNo, tsbMoney, tsbPassFlag, tsbProdVisaKind, isEtcPayment) VALUES
+(113, 34, 1, 113, 1, 'A01', 30000, '0', '0', '0'), (113, 34, 1, 113, 2, 'A01', 10000, '0', '0', '0');
+INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeNo, tsbPayeeName, tsbOutlayYear, tsbOutlayCode, tsbBgtSourceCode, tsbAccKind, tsbBizCode, tsbMoney, tsbPlanCode, tsbBgtDepCode, tsbPayNoMapping) VALUES
+(113, 34, 1, 113, 1, 1, 1, '66666666', '庚協會', 113, '0201', '1', '1', '01', 20000, '0101', 'A01', 1),
+(113, 34, 1, 113, 1, 2, 2, '77777777', '辛協會', 113, '0202', '1', '1', '01', 10000, '0101', 'A01', 2),
+(113, 34, 1, 113, 2, 1, 1, '66666666', '庚協會', 113, '0201', '1', '1', '01', 10000, '0101', 'A01', 3);
+INSERT INTO apvPya (acmYear, acmNo, acpPayYear, acpPayNo, pyaApplySeq, pyaDecideNo, pyaDecideSeq, pyaMoney) VALUES
+(113, 34, 113, 1, 1, 1, 1, 20000), (113, 34, 113, 2, 2, 1, 2, 10000), (113, 34, 113, 3, 1, 1, 1, 10000);
+INSERT INTO apVPY (acmYear, acmNo, acpPayYear, acpPayNo, vpyMoney) VALUES (113, 34, 113, 1, 20000), (113, 34, 113, 2, 10000), (113, 34, 113, 3, 10000);
+INSERT INTO actPayAtt (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, attNo, atmCode, atdNameHtml) VALUES
+(113, 34, 1, 113, 1, 1, '01', '原案簽准文件'), (113, 34, 2, 113, 2, 1, '01', '合約資料'), (113, 34, 1, 113, 3, 1, '01', '原案簽准文件');
+INSERT INTO tsbReceipt (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbReceiveSeq, tsbReceiveMoney) VALUES (113, 34, 1, 113, 2, 1, 1, 1, 2000);
