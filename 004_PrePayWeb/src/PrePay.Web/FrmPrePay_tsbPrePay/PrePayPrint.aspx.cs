@@ -20,7 +20,7 @@ using codOutlayCodeT.Interface.Service;
 using Core.BaseForm;
 using PrePay.Domain;
 using PrePay.Biz;
-using PrePay.DAT.Concrete;
+//using PrePay.DAT.Concrete;
 using MyLibrary;
 using DB.sysMenu.DAT;
 using MyLibrary.Plugin;
