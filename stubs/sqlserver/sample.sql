@@ -113,6 +113,7 @@ INSERT INTO actPay (acmYear, acmNo, acpPayYear, acpPayNo, acmNo1, acpPassFlag, a
 
 -- 就地審計 and 繳回
 INSERT INTO tsbInspect (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbAuditFlag, tsbMemo) VALUES
-(115, 2, 1, 1, 1, '1', '就地審計案件');
+(115, 2, 1, 1, 1, '1', '就地審計案件'),
+(115, 1, 2, 1, 2, '1', '就地審計案件');
 INSERT INTO tsbReceipt (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbReceiveSeq, tsbReceiveDate, tsbReceiveMoney, tsbMemo) VALUES
 (115, 2, 1, 115, 1, 1, 1, 1, '2026-04-15 10:00:00', 20000, '賸餘款繳回');
