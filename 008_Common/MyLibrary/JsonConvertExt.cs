@@ -4,7 +4,7 @@ namespace MyLibrary
 {
     public static class JsonConvertExt
     {
-        /// <summary>JSON 字串還原成物件(如網址參數 Keys)</summary>
+        /// <summary>JSON 字串轉成物件</summary>
         public static T GetDeserializeData<T>(this string pJson)
         {
             return JsonConvert.DeserializeObject<T>(pJson);

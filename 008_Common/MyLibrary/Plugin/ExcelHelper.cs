@@ -7,7 +7,7 @@ using NPOI.SS.UserModel;
 
 namespace MyLibrary.Plugin
 {
-    public class ExcelHelper
+    public static class ExcelHelper
     {
         public static class ShowExcelObj
         {
