@@ -95,6 +95,9 @@ namespace PrePay.Tests
         private readonly CookieContainer _cookies = new CookieContainer();
         public string Url { get; private set; }
         public string Html { get; private set; }
+        /// <summary>The last response's bytes and headers (a downloaded file).</summary>
+        public byte[] Body { get; private set; }
+        public WebHeaderCollection Headers { get; private set; }
 
         public Browser(WebFixture web) { _web = web; }
 
@@ -135,10 +138,13 @@ namespace PrePay.Tests
                 using (var s = req.GetRequestStream()) s.Write(body, 0, body.Length);
             }
             using (var resp = (HttpWebResponse)req.GetResponse())
-            using (var reader = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
+            using (var body = new MemoryStream())
             {
+                resp.GetResponseStream().CopyTo(body);
                 Url = resp.ResponseUri.ToString();
-                return Html = reader.ReadToEnd();
+                Headers = resp.Headers;
+                Body = body.ToArray();
+                return Html = Encoding.UTF8.GetString(Body);
             }
         }
 

@@ -24,3 +24,10 @@ INSERT INTO tsbPrePay (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePa
 INSERT INTO tsbPrePayDtl (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbPayeeName, tsbMoney, tsbExchNo, tsbExchMakeDate, tsbExchPassDate, FK_DetailNo) VALUES
 (114, 6, 1, 114, 1, 1, 1, '戊協會', 1500, NULL, NULL, NULL, NULL),
 (114, 6, 1, 114, 1, 2, 2, '己基金會', 6000, '1140000099', '2025-03-03', '2025-03-04', 3);
+-- PrePayPrint: outlay codes of two levels, apply 1's mark date and its lines' outlay year; an audit on line 2 of apply 1
+-- (so pre-payment 1 with both lines is audited, pre-payment 2 with line 1 only is not: line 1's audit flag is 0).
+INSERT INTO codOutlayCode (codCodeVer, oulOutlayCode, oulOutlayName, oulLevel) VALUES
+(115, '02', '業務費', 1), (115, '0201', '一般事務費', 2), (115, '0202', '國內旅費', 2);
+UPDATE tsbApply SET tsbMarkDate = '2026-02-10' WHERE tsbYear = 115 AND tsbApplyNo = 1;
+UPDATE tsbPrePayDtl SET tsbOutlayYear = 115 WHERE tsbYear = 115 AND tsbApplyNo = 1;
+INSERT INTO tsbInspect (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbAuditFlag) VALUES (115, 1, 2, 1, 2, '1');
