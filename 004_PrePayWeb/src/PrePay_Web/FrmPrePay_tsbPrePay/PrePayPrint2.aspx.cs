@@ -404,7 +404,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
 
             string[] S1111 = { S11_1, S12_1, S13_1, S14_1, S15_1, S21_1, S22_1, S23_1, S23_2 };
             PrePay01 tsbPrePay0 = new PrePay01();
-            DataTable D5 = tsbPrePay0.actPayAttDT;
+            DataTable D5 = tsbPrePay0.get_actPayAttDT();
             DataSet DataSet1 = new DataSet();
             DataTable DataTable1 = D5.Clone();
             DataTable1.TableName = "actPayAtt";
