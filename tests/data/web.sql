@@ -73,3 +73,10 @@ INSERT INTO apVPY (acmYear, acmNo, acpPayYear, acpPayNo, vpyMoney) VALUES (113, 
 INSERT INTO actPayAtt (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, attNo, atmCode, atdNameHtml) VALUES
 (113, 34, 1, 113, 1, 1, '01', '原案簽准文件'), (113, 34, 2, 113, 2, 1, '01', '合約資料'), (113, 34, 1, 113, 3, 1, '01', '原案簽准文件');
 INSERT INTO tsbReceipt (tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayYear, tsbPrePayNo, tsbApplySeq, tsbDecideSeq, tsbReceiveSeq, tsbReceiveMoney) VALUES (113, 34, 1, 113, 2, 1, 1, 1, 2000);
+-- PrePayPrint: outlay codes of two levels, apply 1's mark date and its lines' outlay year; an audit on line 2 of apply 1
+-- (so pre-payment 1 with both lines is audited, pre-payment 2 with line 1 only is not: line 1's audit flag is 0).
+INSERT INTO codOutlayCode (codCodeVer, oulOutlayCode, oulOutlayName, oulLevel) VALUES
+(115, '02', '業務費', 1), (115, '0201', '一般事務費', 2), (115, '0202', '國內旅費', 2);
+UPDATE tsbApply SET tsbMarkDate = '2026-02-10' WHERE tsbYear = 115 AND tsbApplyNo = 1;
+UPDATE tsbPrePayDtl SET tsbOutlayYear = 115 WHERE tsbYear = 115 AND tsbApplyNo = 1;
+INSERT INTO tsbInspect (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecideSeq, tsbAuditFlag) VALUES (115, 1, 2, 1, 2, '1');
