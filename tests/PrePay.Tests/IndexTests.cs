@@ -42,6 +42,7 @@ namespace PrePay.Tests
             var b = Open("M999");
             Assert.Contains("您沒有權限進入此單元。", b.Html);
             Assert.DoesNotContain("GridView1", b.Html);
+            Assert.Contains("charset=utf-8", b.Headers["Content-Type"]);
         }
 
         [Fact]

@@ -53,5 +53,11 @@ namespace PrePay.Web
 
             Mapper.AddProfile(new tsbPrePayProfile());
         }
+
+        protected void Application_BeginRequest(object sender, EventArgs e)
+        {
+            // Mono 不會自動在 Content-Type 加上 charset，只輸出 script 的回應(WebMsgFun.Show 等)中文會亂碼
+            Response.Charset = "utf-8";
+        }
     }
 }
