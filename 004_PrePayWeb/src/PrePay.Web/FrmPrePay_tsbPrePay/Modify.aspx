@@ -112,6 +112,11 @@
                     txtEtsbPayeeNo: dtl.tsbPayeeNo, txtEtsbPayeeName: dtl.tsbPayeeName, txttsbMoney: dtl.tsbMoney, txttsbMoney1: dtl.tsbMoney,
                     ddlAtsbPlanCode: dtl.tsbPlanCode, ddlEcodDepartName: dtl.tsbBgtDepCode, ddlEcodBgtOrigin: dtl.tsbBgtSourceCode,
                     ddlEcodAccKindName: dtl.tsbAccKind, ddlcodBiz: dtl.tsbBizCode };
+                // 已在明細表中的核定明細：預撥金額帶目前的預撥金額
+                var grid = document.getElementById('GridView1');
+                [].forEach.call(grid ? grid.rows : [], function (tr) {
+                    if (tr.cells.length > 11 && tr.cells[1].textContent.trim() == String(dtl.tsbDecideSeq)) set.txttsbMoney1 = tr.cells[11].textContent.replace(/,/g, '').trim();
+                });
                 for (var id in set) byId(id).value = set[id] == null ? '' : set[id];
             };
             x.send();
