@@ -10,6 +10,7 @@ cd "$(dirname "$0")/.."
 ROOT=$PWD
 WEBROOT=$ROOT/004_PrePayWeb/src/PrePay.Web
 
+scripts/install.sh
 [ -d "$WEBROOT/bin" ] || dotnet build 004_PrePayWeb/PrePay.Web.csproj -nologo -v q
 rm -rf "$RUN" && mkdir -p "$RUN/data"
 pids=()
