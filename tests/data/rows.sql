@@ -34,8 +34,9 @@ INSERT INTO tsbInspect (tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideNo, tsbDecide
 (115, 3, 1, 1, 1, '1');
 INSERT INTO actPay (acmYear, acmNo, acpPayYear, acpPayNo, acpPassFlag) VALUES
 (115, 1, 115, 1, '0'), (115, 1, 115, 2, '0'), (115, 1, 115, 3, '0');
+-- attachment notes; line 2's has a kind code (atkCode) other than its item code (atmCode)
 INSERT INTO actPayAtt (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, attNo, atkCode, atmCode, atmName, atdNo, atdNameHtml) VALUES
 (115, 1, 1, 115, 1, 2, '01', '01', '附件', 2, '<b>合約資料</b>'),
 (115, 1, 1, 115, 1, 1, '01', '01', '附件', 1, '原案簽准文件'),
-(115, 1, 2, 115, 2, 1, '01', '01', '附件', 1, '繳費收據');
+(115, 1, 2, 115, 2, 1, 'K2', '01', '附件', 1, '繳費收據');
 INSERT INTO actWay (acwYear, acwNo) VALUES (115, 1), (115, 2);

@@ -710,7 +710,7 @@ Where 1=1
  And B.acmNo =  A.acmNo
  And B.acpPayYear = A.acpPayYear
  And B.acpPayNo = A.acpPayNo
- AND B.atmCode =A.atkCode --按照atmcode區分
+ AND B.atmCode =A.atmCode --按照atmcode區分
  AND B.acmNo1=A.acmNo1
 Order By  B.attNo
   FOR XML PATH('')  ), '&lt;', '<'), '&gt;', '>')
