@@ -68,7 +68,13 @@ namespace MyLibrary
 
         private static void SetValue(Control c, string pValue)
         {
-            if (c is ListControl) ((ListControl)c).SelectedValue = pValue;
+            if (c is ListControl)
+            {
+                // 值不在選項中(例如代碼已停用)時不選取任何項目，不拋出例外
+                ListControl list = (ListControl)c;
+                if (list.Items.Count == 0 || list.Items.FindByValue(pValue ?? "") != null) list.SelectedValue = pValue;
+                else list.ClearSelection();
+            }
             else if (c is CheckBox) ((CheckBox)c).Checked = pValue == "1" || (pValue ?? "").ToLower() == "true";
             else if (c is ITextControl) ((ITextControl)c).Text = pValue;
             else if (c is HyperLink) ((HyperLink)c).Text = pValue;

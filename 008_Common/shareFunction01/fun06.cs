@@ -32,6 +32,8 @@ namespace shareFunction01
             if (pValue == null || pValue is DBNull) return "NULL";
             if (pValue is DateTime) return "'" + ((DateTime)pValue).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
             if (pValue is string) return "N'" + ((string)pValue).Replace("'", "''") + "'";
+            if (pValue is bool) return (bool)pValue ? "1" : "0";
+            if (pValue is Guid) return "'" + pValue + "'";
             return Convert.ToString(pValue, CultureInfo.InvariantCulture);
         }
     }
