@@ -103,6 +103,9 @@ namespace PrePay.Tests
             string href = Regex.Match(b.Html, "hlkSelect_2\" href=\"([^\"]+)\"").Groups[1].Value;
             b.Get(WebUtility.HtmlDecode(href));                       // the third row's link, as a browser reads it
             Assert.Equal(new[] { "115_26_1_0_0" }, SelectedRows(b));
+            b.Get(List + "M001&selectedIndex=12");                     // a two-digit index in the address
+            b.Get(WebUtility.HtmlDecode(Regex.Match(b.Html, "hlkSelect_2\" href=\"([^\"]+)\"").Groups[1].Value));
+            Assert.Equal(new[] { "115_26_1_0_0" }, SelectedRows(b));
         }
 
         private static string[] SelectedRows(Browser b)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -37,6 +38,14 @@ namespace PrePay.Tests
         }
 
         private static string Value(Browser b, string id) { return Regex.Match(b.Html, "<input[^>]*id=\"FormView1_" + id + "\"[^>]*>").Value; }
+
+        /// <summary>Runs a step while the old accounting system fails (its exchange table is away), then makes the table anew.</summary>
+        private void OldAccFailing(Action step)
+        {
+            _web.Scalar("DROP TABLE AccExchNo", "OldAcc");
+            try { step(); }
+            finally { _web.Scalar(File.ReadAllText(Path.Combine(DatabaseFixture.Root, "stubs/sqlserver/oldacc.sql")), "OldAcc"); }
+        }
 
         [Fact]
         public void New_from_a_decision_keeps_its_lines_in_the_page_until_saved()
@@ -82,8 +91,13 @@ namespace PrePay.Tests
                 Assert.Equal(v[1] != "", b.Html.Contains("name=\"btnDelete\""));
                 Assert.Equal(v[0] == "修改", b.Html.Contains("name=\"btnAddApplyDtl\""));
                 if (v[0] != "修改") continue;
+                _web.Scalar("INSERT INTO AccExchNo (acmYear, acmNo, acmNo1, acpPayYear, acpPayNo, acpPayNo1, exchNo) VALUES (113, 32, 2, 113, 2, 0, '1130003202')", "OldAcc");
                 b.Click("btnDeleteApplyDtl", Line(2, "33333333", "0202", "30000", "30000"));
                 Assert.Contains("已開立傳票，禁止移除報支資料，傳票號碼為1130000088", b.Html);
+                Assert.Equal(2, Grid(b).Length);
+                Assert.Equal(1, Convert.ToInt32(_web.Scalar("SELECT COUNT(*) FROM AccExchNo WHERE acmNo = 32", "OldAcc"))); // the refused line's stays
+                OldAccFailing(() => b.Click("btnDeleteApplyDtl", Line(1, "33333333", "0201", "20000", "20000")));
+                Assert.Contains("AccExchNo", b.Html);
                 Assert.Equal(2, Grid(b).Length);
             }
             Assert.Contains("無相關資料，請確認是否已登打核定資料", Open(_web, "新增", 99, 0).Html);
@@ -110,6 +124,10 @@ namespace PrePay.Tests
             b = Open(_web, "修改", 33, 1);
             Assert.Equal(new[] { "10,000", "20,000", "30,000" }, Grid(b).Select(r => r[11]));
             b.Click("btnModifyApplyDtl", Line(2, "44444444", "0202", "30000", "25000"));
+            _web.Scalar("INSERT INTO actBudget (bgtYear, bgtPlanCode, bgtOutlayCode, bgtMonth, bgtMoney) VALUES (113, '0101', '0201', 1, 39999)");
+            b.Click("btnSave", "ddloulOutlayCode", "0202");           // lines 1 and 3 are over it, not the last line saved (2)
+            Assert.Contains("年度預算不足：計畫 0101 用途別 0201 預算 39,999 元", b.Html);
+            _web.Scalar("DELETE FROM actBudget WHERE bgtYear = 113");
             b.Click("btnSave", "ddloulOutlayCode", "0202");
             Assert.Contains("alert('資料更新成功！')", b.Html);
             Assert.Equal(65000m, _web.Scalar("SELECT tsbMoney FROM tsbPrePay WHERE tsbYear = 113 AND tsbApplyNo = 33"));
@@ -132,6 +150,11 @@ namespace PrePay.Tests
             Assert.Contains("已有繳回資料，請檢查：113_34_1_1_1_113_2", b.Html);
             Assert.Equal(new object[] { 2, 3, 3, 3, 3 }, new[] { "tsbPrePay", "tsbPrePayDtl", "apvPya", "apVPY", "actPayAtt" }.Select(count));
 
+            b = Open(_web, "刪除", 34, 1, "&formStatus1=Delete");
+            OldAccFailing(() => b.Click("btnDelete"));
+            Assert.Contains("AccExchNo", b.Html);
+            Assert.DoesNotContain("刪除成功", b.Html);
+            Assert.Equal(new object[] { 2, 3, 3, 3, 3 }, new[] { "tsbPrePay", "tsbPrePayDtl", "apvPya", "apVPY", "actPayAtt" }.Select(count));
             b = Open(_web, "刪除", 34, 1, "&formStatus1=Delete");
             b.Click("btnDelete");
             Assert.Contains("alert('刪除成功！')", b.Html);

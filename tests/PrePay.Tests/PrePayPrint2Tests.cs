@@ -44,13 +44,13 @@ namespace PrePay.Tests
             Assert.Contains("<option selected=\"selected\" value=\"1_1_1\">1. [甲協會]</option>", b.Html);
             Assert.Contains("<td>附件</td><td >&nbsp;原案簽准文件&nbsp;<b>合約資料</b></td>", b.Html);
 
-            b.Click("btnSave", "##InputNameAtm2_1", "合約資料", "##InputNameAtm5_1", "其他", "##InputNameAtm5_2", "工程照片",
+            b.Click("btnSave", "##InputNameAtm2_1", "合約資料", "##InputNameAtm5_1", "其他", "##InputNameAtm5_2", "O'Neil 工程照片",
                 "##InputNameBtm2_1", "入帳戶帳號：", "##InputNameBtm2_2", "0123456789", "##InputNameBtm4_2", "", "##InputNameBtm1_1", "");
             Assert.Contains("alert(\"儲存成功，請重新點選列印\")", b.Html);
             Assert.Equal(9, Notes(1));
             b.Get(Page);
             Assert.Equal("Atm2_1,Atm5_1,Btm2_1", Ticked(b.Html));
-            Assert.Contains("name='##InputNameAtm5_2' size='50' value='工程照片'", b.Html);
+            Assert.Contains("name='##InputNameAtm5_2' size='50' value='O&#39;Neil 工程照片'", b.Html);
             Assert.Contains("name='##InputNameBtm2_2' value='0123456789'", b.Html);
 
             // choosing line 2 (the list posts back) shows its own note

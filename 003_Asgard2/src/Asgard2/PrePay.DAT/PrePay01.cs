@@ -701,7 +701,7 @@ atmCode
 , atmName
 , atkCode   
 ,  (
-replace(replace((
+replace(replace(replace((
 Select  --distinct   
 '@'+ atdNameHtml 
 From  actPayAtt B
@@ -713,7 +713,7 @@ Where 1=1
  AND B.atmCode =A.atmCode --按照atmcode區分
  AND B.acmNo1=A.acmNo1
 Order By  B.attNo
-  FOR XML PATH('')  ), '&lt;', '<'), '&gt;', '>')
+  FOR XML PATH('')  ), '&lt;', '<'), '&gt;', '>'), '&amp;', '&') --輸入值存檔時已 HtmlEncode
 
   ) as htmlData
 

@@ -1147,7 +1147,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                     //超過科目預算檢查
                                     string Check1Budget = "";
 
-                                    var tmpDataCheck = (from x in tmpLS_tsbPrePayDtlDTO
+                                    var tmpDataCheck = (from x in tmpLS_tsbPrePayDtlDTO2
                                                         group x by new
                                                         {
                                                             x.tsbYear,
@@ -1197,7 +1197,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                     //檢查超過科目付款
                                     string Check3Budget = "";
 
-                                    var tmpDataCheck = (from x in tmpLS_tsbPrePayDtlDTO
+                                    var tmpDataCheck = (from x in tmpLS_tsbPrePayDtlDTO2
                                                         group x by new
                                                         {
                                                             x.tsbYear,
@@ -1468,6 +1468,7 @@ setTimeout(function(){
                         catch (Exception ex)
                         {
                             JavaScriptExt.Alert(ex.Message);
+                            return;
                         }
                         finally
                         {
@@ -1763,46 +1764,6 @@ setTimeout(function(){
             }
             else
             {
-                //先取得12資料表
-                string SentVisaDataToAccSys = System.Configuration.ConfigurationManager.AppSettings["SentVisaDataToAccSys"].ToString();
-
-                if (SentVisaDataToAccSys == "1")
-                {
-                    #region
-                    SqlConnection conn = null;
-                    SqlCommand cmd = null;
-                    SqlTransaction tran = null;
-                    try
-                    {
-                        #region
-                        foreach (var item in result1)
-                        {
-                            bool Action_Finish = MyDBTools.DBSQLTool.CheckConnection(ref cmd, ref tran, ref conn);
-
-                            int? _SearchKey = item.CacmNo1;
-                            DB.ActToOldAcc.BIZ.PayVisaToAccData.DeleteAccVisaData(item.BtsbYear, item.BtsbApplyNo, _SearchKey ?? item.BtsbDecideSeq, item.BtsbDecideSeq, item.BtsbYear
-                                    , DBConver.ToInt(item.BtsbPayNoMapping), DBConver.ToInt(item.BtsbPayNoMapping), 0, ref cmd, ref conn, ref tran);
-
-                            if (Action_Finish)
-                            {
-                                tran.Commit();
-                            }
-                        }
-                        #endregion
-                    }
-                    catch (Exception ex)
-                    {
-                        JavaScriptExt.Alert(ex.Message);
-                    }
-                    finally
-                    {
-                        if (conn != null) conn.Dispose();
-                        if (cmd != null) cmd.Dispose();
-                        if (tran != null) tran.Dispose();
-                    }
-                    #endregion
-                }
-
                 //先檢查有無沖抵紀錄
                 bool Check1Payoffset = shareFunction01.fun03.ChekhavePayoffset_ForPrePay(_PrePayModify02DTO.BtsbYear, _PrePayModify02DTO.BtsbApplyNo, _PrePayModify02DTO.BtsbApplySeq, _PrePayModify02DTO.BtsbDecideNo
                        , _PrePayModify02DTO.BtsbDecideSeq, _PrePayModify02DTO.BtsbPrePayYear, _PrePayModify02DTO.BtsbPrePayNo);
@@ -1826,6 +1787,47 @@ setTimeout(function(){
                     }
                     else
                     {
+                        //先取得12資料表
+                        string SentVisaDataToAccSys = System.Configuration.ConfigurationManager.AppSettings["SentVisaDataToAccSys"].ToString();
+
+                        if (SentVisaDataToAccSys == "1")
+                        {
+                            #region
+                            SqlConnection conn = null;
+                            SqlCommand cmd = null;
+                            SqlTransaction tran = null;
+                            try
+                            {
+                                #region
+                                foreach (var item in result1)
+                                {
+                                    bool Action_Finish = MyDBTools.DBSQLTool.CheckConnection(ref cmd, ref tran, ref conn);
+
+                                    int? _SearchKey = item.CacmNo1;
+                                    DB.ActToOldAcc.BIZ.PayVisaToAccData.DeleteAccVisaData(item.BtsbYear, item.BtsbApplyNo, _SearchKey ?? item.BtsbDecideSeq, item.BtsbDecideSeq, item.BtsbYear
+                                            , DBConver.ToInt(item.BtsbPayNoMapping), DBConver.ToInt(item.BtsbPayNoMapping), 0, ref cmd, ref conn, ref tran);
+
+                                    if (Action_Finish)
+                                    {
+                                        tran.Commit();
+                                    }
+                                }
+                                #endregion
+                            }
+                            catch (Exception ex)
+                            {
+                                JavaScriptExt.Alert(ex.Message);
+                                return;
+                            }
+                            finally
+                            {
+                                if (conn != null) conn.Dispose();
+                                if (cmd != null) cmd.Dispose();
+                                if (tran != null) tran.Dispose();
+                            }
+                            #endregion
+                        }
+
                         tmpLS_PrePayModify02DTO.Remove(_PrePayModify02DTO);
 
                         #region
@@ -1886,7 +1888,7 @@ setTimeout(function(){
 
                 codOutlayCodeDTO AccSubjCodeDTO = _codOutlayCode.Where(x => x.codCodeVer == tmpSelectYear && x.oulOutlayCode == tsbOutlayCode).FirstOrDefault();
                 #endregion
-                return tsbOutlayCode + " " + AccSubjCodeDTO.oulOutlayName;
+                return tsbOutlayCode + " " + AccSubjCodeDTO?.oulOutlayName;
             }
         }
 

@@ -441,7 +441,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             }
 
             codOutlayCodeDTO OulayCo = tmpLS_codOutlayCode.Where(x => x.codCodeVer == tmptsbYear & x.oulOutlayCode == tsbOutlayCode).FirstOrDefault();
-            return OulayCo.oulOutlayName;
+            return OulayCo?.oulOutlayName ?? "";
 
         }
 
@@ -460,7 +460,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             }
 
             codOutlayCodeDTO OulayCo = tmpLS_codOutlayCode.Where(x => x.codCodeVer == ((tmpoulYear != 0) ? tmpoulYear : int.Parse(Session["default_Year"].ToString())) & tsbOutlayCode.Contains(x.oulOutlayCode) & tsbOutlayCode.StartsWith(x.oulOutlayCode) & x.oulLevel == tmpLevel).FirstOrDefault();
-            return OulayCo.oulOutlayName;
+            return OulayCo?.oulOutlayName ?? "";
 
         }
 
@@ -475,7 +475,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 tmpLS_codPlanCodeDTO = _codePlanCodeService.SelectAllData().ToList();
             }
             codPlanCodeDTO PlanCo = tmpLS_codPlanCodeDTO.Where(x => x.plnPlanCode == tsbPlanCode & x.codCodeVer == tmpYear).FirstOrDefault();
-            return PlanCo.plnPlanName;
+            return PlanCo?.plnPlanName ?? "";
         }
 
         public string getPlanCodeLevel(string tsbPlanCode, int tmpplanYear, int tmpLevel)
@@ -492,7 +492,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             }
 
             codPlanCodeDTO PlanCo = tmpLS_codPlanCodeDTO.Where(x => x.codCodeVer == ((tmpplanYear != 0) ? tmpplanYear : int.Parse(Session["default_Year"].ToString())) & tsbPlanCode.Contains(x.plnPlanCode) & tsbPlanCode.StartsWith(x.plnPlanCode) & x.plnLevel == tmpLevel).FirstOrDefault();
-            return PlanCo.plnPlanName;
+            return PlanCo?.plnPlanName ?? "";
 
         }
 
@@ -515,7 +515,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 tmpLS_codDepartName = _codDepartNameService.SelectAllData().ToList();
             }
             codDepartNameDTO DepAndAct = tmpLS_codDepartName.Where(x => x.dptCode == tsbWorkUnitNo).FirstOrDefault();
-            return DepAndAct.dptName;
+            return DepAndAct?.dptName ?? "";
         }
         #endregion
 

@@ -380,12 +380,12 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             else S14_1 = S14_1.Replace("{@CHECKED}", "");
             if (tmpDic_Content["##InputNameAtm5_1"] != null) S15_1 = S15_1.Replace("{@CHECKED}", "CHECKED");
             else S15_1 = S15_1.Replace("{@CHECKED}", "");
-            if (tmpDic_Content["##InputNameAtm5_2"] != null) S15_1 = S15_1.Replace("{@Value}", tmpDic_Content["##InputNameAtm5_2"]);
+            if (tmpDic_Content["##InputNameAtm5_2"] != null) S15_1 = S15_1.Replace("{@Value}", HttpUtility.HtmlEncode(tmpDic_Content["##InputNameAtm5_2"]));
             else S15_1 = S15_1.Replace("{@Value}", "");
             //---
             if (tmpDic_Content["##InputNameBtm2_1"] != null) S21_1 = S21_1.Replace("{@CHECKED}", "CHECKED");
             else S21_1 = S21_1.Replace("{@CHECKED}", "");
-            if (tmpDic_Content["##InputNameBtm2_2"] != null) S21_1 = S21_1.Replace("{@Value}", tmpDic_Content["##InputNameBtm2_2"]);
+            if (tmpDic_Content["##InputNameBtm2_2"] != null) S21_1 = S21_1.Replace("{@Value}", HttpUtility.HtmlEncode(tmpDic_Content["##InputNameBtm2_2"]));
             else S21_1 = S21_1.Replace("{@Value}", "");
             if (tmpDic_Content["##InputNameBtm3_1"] != null) S22_1 = S22_1.Replace("{@CHECKED}", "CHECKED");
             else S22_1 = S22_1.Replace("{@CHECKED}", "");
@@ -397,9 +397,9 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             else S22_1 = S22_1.Replace("{@CHECKED4}", "");
             if (tmpDic_Content["##InputNameBtm4_1"] != null) S23_1 = S23_1.Replace("{@CHECKED}", "CHECKED");
             else S23_1 = S23_1.Replace("{@CHECKED}", "");
-            if (tmpDic_Content["##InputNameBtm4_2"] != null) S23_1 = S23_1.Replace("{@Value}", tmpDic_Content["##InputNameBtm4_2"]);
+            if (tmpDic_Content["##InputNameBtm4_2"] != null) S23_1 = S23_1.Replace("{@Value}", HttpUtility.HtmlEncode(tmpDic_Content["##InputNameBtm4_2"]));
             else S23_1 = S23_1.Replace("{@Value}", "");
-            if (tmpDic_Content["##InputNameBtm1_1"] != null) S23_2 = S23_2.Replace("{@Value}", tmpDic_Content["##InputNameBtm1_1"]);
+            if (tmpDic_Content["##InputNameBtm1_1"] != null) S23_2 = S23_2.Replace("{@Value}", HttpUtility.HtmlEncode(tmpDic_Content["##InputNameBtm1_1"]));
             else S23_2 = S23_2.Replace("{@Value}", "");
 
             string[] S1111 = { S11_1, S12_1, S13_1, S14_1, S15_1, S21_1, S22_1, S23_1, S23_2 };

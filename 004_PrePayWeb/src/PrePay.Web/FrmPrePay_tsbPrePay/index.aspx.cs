@@ -258,7 +258,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 if (hlkSelect != null)
                 {
                     // 修改原本的QueryString
-                    Regex reg = new Regex("selectedIndex=.+?");
+                    Regex reg = new Regex("selectedIndex=\\d+");
                     if (reg.IsMatch(tmpQS))
                     {
                         tmpName = reg.Replace(tmpQS.Replace("&WIN=0", ""), "selectedIndex=" + e.Row.RowIndex);
@@ -273,7 +273,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
 
                     if (PageBar.PageIndex == 0)
                     {
-                        Regex reg2 = new Regex("pageIndex=.+?");
+                        Regex reg2 = new Regex("pageIndex=\\d+");
                         if (reg2.IsMatch(tmpName))
                             tmpName = reg2.Replace(tmpName, "pageIndex=0");
                     }
