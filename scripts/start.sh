@@ -8,10 +8,10 @@ WEB_PORT=8080      # nginx: the address to open
 RUN=/tmp/prepay-run
 cd "$(dirname "$0")/.."
 ROOT=$PWD
-WEBROOT=$ROOT/004_PrePayWeb/src/PrePay.Web
+WEBROOT=$ROOT/PrePay.Web
 
 scripts/install.sh
-[ -d "$WEBROOT/bin" ] || dotnet build 004_PrePayWeb/PrePay.Web.csproj -nologo -v q
+[ -d "$WEBROOT/bin" ] || dotnet build PrePay.Web/PrePay.Web.csproj -nologo -v q
 rm -rf "$RUN" && mkdir -p "$RUN/data"
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null; true' EXIT

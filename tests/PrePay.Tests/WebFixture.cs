@@ -38,9 +38,9 @@ namespace PrePay.Tests
                 new SqlCommand(File.ReadAllText(Path.Combine(root, "tests/data/web.sql")), conn).ExecuteNonQuery();
             }
 
-            if (!Directory.Exists(Path.Combine(root, "004_PrePayWeb/src/PrePay.Web/bin")))
-                throw new InvalidOperationException("the web root has no bin/: build 004_PrePayWeb/PrePay.Web.csproj first");
-            Copy(Path.Combine(root, "004_PrePayWeb/src/PrePay.Web"), webRoot);
+            if (!Directory.Exists(Path.Combine(root, "PrePay.Web/bin")))
+                throw new InvalidOperationException("the web root has no bin/: build PrePay.Web/PrePay.Web.csproj first");
+            Copy(Path.Combine(root, "PrePay.Web"), webRoot);
             string config = Path.Combine(webRoot, "web.config");
             string text = Regex.Replace(File.ReadAllText(config), @"127\.0\.0\.1,\d+", "127.0.0.1," + _dbPort);
             for (int i = 0; i < appSettings.Length; i += 2)
