@@ -89,9 +89,3 @@ namespace Core.Repository
         public void Dispose() { }
     }
 }
-
-namespace Core.Services
-{
-    /// <summary>服務層共用命名空間</summary>
-    internal static class ServiceNamespace { }
-}

@@ -1,6 +1,5 @@
 using PrePay.Domain.DTOs;
 using PrePay.Domain;
-using Core.Services;
 
 namespace PrePay.Interface.Service
 {
