@@ -11,50 +11,42 @@ namespace PrePay.Biz
     {
         public int getSystemNo(int tmpDefault_Year, string tmpConnectionTxt)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.getSystemNo(tmpDefault_Year, tmpConnectionTxt);
+            return new PrePay01().getSystemNo(tmpDefault_Year, tmpConnectionTxt);
         }
 
         public System.Data.DataTable getData_PrePayModify01DTO(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbPrePayNo)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.getData_PrePayModify01DTO(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayNo);
+            return new PrePay01().getData_PrePayModify01DTO(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayNo);
         }
 
         public System.Data.DataTable getData_PrePayModify02DTO(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbPrePayNo)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.getData_PrePayModify02DTO(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayNo);
+            return new PrePay01().getData_PrePayModify02DTO(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayNo);
         }
 
         public System.Data.DataTable gettsbDtlData(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbDecideSeq)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.gettsbDtlData(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbDecideSeq);
+            return new PrePay01().gettsbDtlData(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbDecideSeq);
         }
 
         public void Update_tsbPrePay_tsbPassFlag(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbPrePayYear, int tmptsbPrePayNo, string tsbPassFlag, string tmptsbPassUser, DateTime? tsbPassDTime)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            tmpPrePay01.Update_tsbPrePay_tsbPassFlag(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbPrePayNo, tsbPassFlag, tmptsbPassUser, tsbPassDTime);
+            new PrePay01().Update_tsbPrePay_tsbPassFlag(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbPrePayNo, tsbPassFlag, tmptsbPassUser, tsbPassDTime);
         }
 
         public void Update_tsbPrePay_tsbPassFlag_NoTrigger(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbPrePayYear, int tmptsbPrePayNo, string tsbPassFlag, string tmptsbPassUser, DateTime? tsbPassDTime)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            tmpPrePay01.Update_tsbPrePay_tsbPassFlag_NoTrigger(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbPrePayNo, tsbPassFlag, tmptsbPassUser, tsbPassDTime);
+            new PrePay01().Update_tsbPrePay_tsbPassFlag_NoTrigger(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbPrePayNo, tsbPassFlag, tmptsbPassUser, tsbPassDTime);
         }
 
         public System.Data.DataTable Chk_HavetsbInspect(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.Chk_HavetsbInspect(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo);
+            return new PrePay01().Chk_HavetsbInspect(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo);
         }
 
         public System.Data.DataTable Chk_HavePreMoney(int tmptsbYear, int tmptsbApplyNo, int tmptsbDecideNo, int tmptsbPrePayYear, int tmptsbApplySeq, int tmptsbDecideSeq)
         {
-            PrePay01 tmpPrePay01 = new PrePay01();
-            return tmpPrePay01.Chk_HavePreMoney(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbApplySeq, tmptsbDecideSeq);
+            return new PrePay01().Chk_HavePreMoney(tmptsbYear, tmptsbApplyNo, tmptsbDecideNo, tmptsbPrePayYear, tmptsbApplySeq, tmptsbDecideSeq);
         }
 
     }

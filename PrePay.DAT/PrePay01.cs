@@ -163,8 +163,7 @@ WHERE
                     };
 
 
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
         }
 
@@ -312,8 +311,7 @@ WHERE   A.tsbPassFlag='1'
                     };
 
 
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
         }
 
@@ -370,8 +368,7 @@ A.tsbDecideSeq = @tsbDecideSeq";
                         new SqlParameter("@tsbDecideSeq", tmptsbDecideSeq)
 
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
         }
 
         /// <summary>
@@ -551,8 +548,7 @@ and   tsbAuditFlag =1";
                         new SqlParameter("@tsbApplyNo", tmptsbApplyNo),
                         new SqlParameter("@tsbDecideNo", tmptsbDecideNo)
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
 
 
@@ -625,8 +621,7 @@ AND R.tsbDecideSeq=@tsbDecideSeq
                         new SqlParameter("@tsbApplySeq", tmptsbApplySeq),
                         new SqlParameter("@tsbDecideSeq", tmptsbDecideSeq)
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
 
         }
@@ -657,8 +652,7 @@ AND R.tsbDecideSeq=@tsbDecideSeq
                         new SqlParameter("@acpPayNo", tmptsbPayNoMapping),
                         new SqlParameter("@acmNo1", tmptsbDecideSeq)
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
         }
 
 
@@ -684,8 +678,7 @@ Order By atmcode,   1 ";
                         new SqlParameter("@acpPayNo", tmptsbPayNoMapping),
                         new SqlParameter("@acmNo1", tmptsbDecideSeq)
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
 
 
@@ -737,8 +730,7 @@ From  actPayAtt A
                         new SqlParameter("@acpPayNo", tmptsbPayNoMapping),
                         new SqlParameter("@acmNo1", tmptsbDecideSeq)
                     };
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, parm);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, parm);
 
         }
 
@@ -799,8 +791,7 @@ From  actPayAtt A
 
 
 
-            System.Data.DataTable myDT = DataBaseExt.SelectQueryData(sql, new SqlParameter[0]);
-            return myDT;
+            return DataBaseExt.SelectQueryData(sql, new SqlParameter[0]);
         }
 
 

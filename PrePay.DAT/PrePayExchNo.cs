@@ -134,8 +134,7 @@ WHERE
                 new SqlParameter("@tsbDecideNo", tmptsbDecideNo),
                 new SqlParameter("@tsbPrePayNo", tmptsbPrePayNo),
             };
-            DataTable dt = DataBaseExt.SelectQueryData(msSql, parameters);
-            return dt;
+            return DataBaseExt.SelectQueryData(msSql, parameters);
         }
     }
 }

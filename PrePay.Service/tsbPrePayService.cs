@@ -26,7 +26,6 @@ namespace PrePay.Service
         {
             using (var scope = new TransactionScope())
             {
-                var trans = Transaction.Current;
                 int resultCount = 0;
                 try
                 {
