@@ -103,11 +103,11 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     }
                     else
                     {                       
-                        string[] para1 = tmpParm["mnuMode"].ToString().Split('&');
-                        string Mod = para1.Where(x => x.Contains("mod")).ToList()[0];
-                        if (Mod.Length > 0)
+                        string[] ModeArray = tmpParm["mnuMode"].ToString().Split('&');
+                        string ModeVar = ModeArray.Where(x => x.Contains("mod")).ToList()[0];
+                        if (ModeVar.Length > 0)
                         {
-                            this.Mod = Mod.Split('=')[1].ToString();
+                            Mod = ModeVar.Split('=')[1];
                         }                     
                     }
                 }
@@ -126,8 +126,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             if (!IsPostBack)
             {
                 DataTable sd = new PrePayBase01().getData_PrePayModify02DTO(Keys.BtsbYear, Keys.BtsbApplyNo, Keys.BtsbDecideNo, Keys.CtsbPrePayNo);
-                tmpLS_PrePayModify02DTO = (List<PrePayModify02DTO>)(object)DataToEntity.ToList<PrePayModify02DTO>(sd);
-                DataTable test = DataToEntity.LinqQueryToDataTable<PrePayModify02DTO>(tmpLS_PrePayModify02DTO);
+                tmpLS_PrePayModify02DTO = DataToEntity.ToList<PrePayModify02DTO>(sd);
             }
         }
 
@@ -151,10 +150,10 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                         key.Value = item.BtsbDecideSeq.ToString() + "_" + item.BtsbPayNoMapping.ToString() + "_" + item.CacmNo1;
 
 
-                    DropDownList ckLst1 = (FormView1.FindControl("ddlPrePay") as DropDownList);
-                    if (!ckLst1.Items.Contains(key))
+                    DropDownList ddlPrePay = FormView1.FindControl("ddlPrePay") as DropDownList;
+                    if (!ddlPrePay.Items.Contains(key))
                     {
-                        ckLst1.Items.Add(key);
+                        ddlPrePay.Items.Add(key);
                     }
                 }
 
@@ -184,11 +183,11 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             KeysOld = (KeysOld != null) ? KeysOld : new tsbPrePay();
             if (IsPostBack == false)
             {
-                string Keys = (base.QueryString.GetValue("Keys"));
-                if (!string.IsNullOrEmpty(Keys))
+                string strKeys = QueryString.GetValue("Keys");
+                if (!string.IsNullOrEmpty(strKeys))
                 {
-                    this.Keys = JsonConvertExt.GetDeserializeData<tsbPrePay>(Keys);
-                    this.KeysOld = JsonConvertExt.GetDeserializeData<tsbPrePay>(Keys);
+                    Keys = JsonConvertExt.GetDeserializeData<tsbPrePay>(strKeys);
+                    KeysOld = JsonConvertExt.GetDeserializeData<tsbPrePay>(strKeys);
                 }
             }
         }
@@ -200,7 +199,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         public void ReLoad(tsbPrePay pKeys = null)
         {
             DataTable sd = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
-            PrePayModify01DTO = DataToEntity.ToList<PrePayModify01DTO>(sd).ToList();
+            PrePayModify01DTO = DataToEntity.ToList<PrePayModify01DTO>(sd);
             FormView1.DataSource = PrePayModify01DTO;
             FormView1.DataBind();
         }
@@ -230,57 +229,40 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         protected void btnSave_Click(object sender, EventArgs e)
         {
             int acmYear = DBConver.ToInt(this.lbltsbYear.Text);
-            int assNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
+            int acmNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
             int acpPayYear = DBConver.ToInt(this.lbltsbPrePayYear.Text);
-            DropDownList ckLst1 = (FormView1.FindControl("ddlPrePay") as DropDownList);
-            int acmNo1 = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[0]);
-            int asdDueSeq = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[1]);
+            DropDownList ddlPrePay = FormView1.FindControl("ddlPrePay") as DropDownList;
+            int acmNo1 = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[0]);
+            int acpPayNo = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[1]);
             using (TransactionScope TranS = new System.Transactions.TransactionScope())
             {
                 try
                 {
-                    PrePay01 tsbPrePay0 = new PrePay01();
-                    string html_Data1 = this.Server.UrlDecode(txthtmlData.Text);
+                    PrePay01 tmpPrePay01 = new PrePay01();
                     string tmpRptkey = MyLibrary.ConfigExt.GetConnectionString(MyLibrary.EnumExt.ConfigEnum.LocalhostType);
 
-                    tsbPrePay0.Delete_actPayAttData(acmYear, assNo, acpPayYear, asdDueSeq, acmNo1);
+                    tmpPrePay01.Delete_actPayAttData(acmYear, acmNo, acpPayYear, acpPayNo, acmNo1);
                     //來源直接由form取得
                     Dictionary<string, string> tmpDic_Content = new Dictionary<string, string>();
-                    string u1 = Request.Form["##InputNameAtm1_1"];
-                    string u2 = Request.Form["##InputNameAtm2_1"];
-                    string u3 = Request.Form["##InputNameAtm3_1"];
-                    string u4 = Request.Form["##InputNameAtm4_1"];
-                    string u5 = Request.Form["##InputNameAtm5_1"];
-                    string u5_2 = Request.Form["##InputNameAtm5_2"];
-                    string b1 = Request.Form["##InputNameBtm2_1"];
-                    string b1_2 = Request.Form["##InputNameBtm2_2"];
-                    string b2 = Request.Form["##InputNameBtm3_1"];
-                    string b2_2 = Request.Form["##InputNameBtm3_2"];
-                    string b2_3 = Request.Form["##InputNameBtm3_3"];
-                    string b2_4 = Request.Form["##InputNameBtm3_4"];
-                    string b3 = Request.Form["##InputNameBtm4_1"];
-                    string b3_2 = Request.Form["##InputNameBtm4_2"];
-                    string b5 = Request.Form["##InputNameBtm1_1"];
-                    tmpDic_Content.Add("##InputNameAtm1_1", u1);
-                    tmpDic_Content.Add("##InputNameAtm2_1", u2);
-                    tmpDic_Content.Add("##InputNameAtm3_1", u3);
-                    tmpDic_Content.Add("##InputNameAtm4_1", u4);
-                    tmpDic_Content.Add("##InputNameAtm5_1", u5);
-                    tmpDic_Content.Add("##InputNameAtm5_2", u5_2.Split(',')[0]);
+                    tmpDic_Content.Add("##InputNameAtm1_1", Request.Form["##InputNameAtm1_1"]);
+                    tmpDic_Content.Add("##InputNameAtm2_1", Request.Form["##InputNameAtm2_1"]);
+                    tmpDic_Content.Add("##InputNameAtm3_1", Request.Form["##InputNameAtm3_1"]);
+                    tmpDic_Content.Add("##InputNameAtm4_1", Request.Form["##InputNameAtm4_1"]);
+                    tmpDic_Content.Add("##InputNameAtm5_1", Request.Form["##InputNameAtm5_1"]);
+                    tmpDic_Content.Add("##InputNameAtm5_2", Request.Form["##InputNameAtm5_2"].Split(',')[0]);
                     //---------
-                    tmpDic_Content.Add("##InputNameBtm2_1", b1);
-                    tmpDic_Content.Add("##InputNameBtm2_2", b1_2.Split(',')[0]);
-                    tmpDic_Content.Add("##InputNameBtm3_1", b2);
-                    tmpDic_Content.Add("##InputNameBtm3_2", b2_2);
-                    tmpDic_Content.Add("##InputNameBtm3_3", b2_3);
-                    tmpDic_Content.Add("##InputNameBtm3_4", b2_4);
-                    tmpDic_Content.Add("##InputNameBtm4_1", b3);
-                    tmpDic_Content.Add("##InputNameBtm4_2", b3_2.Split(',')[0]);
+                    tmpDic_Content.Add("##InputNameBtm2_1", Request.Form["##InputNameBtm2_1"]);
+                    tmpDic_Content.Add("##InputNameBtm2_2", Request.Form["##InputNameBtm2_2"].Split(',')[0]);
+                    tmpDic_Content.Add("##InputNameBtm3_1", Request.Form["##InputNameBtm3_1"]);
+                    tmpDic_Content.Add("##InputNameBtm3_2", Request.Form["##InputNameBtm3_2"]);
+                    tmpDic_Content.Add("##InputNameBtm3_3", Request.Form["##InputNameBtm3_3"]);
+                    tmpDic_Content.Add("##InputNameBtm3_4", Request.Form["##InputNameBtm3_4"]);
+                    tmpDic_Content.Add("##InputNameBtm4_1", Request.Form["##InputNameBtm4_1"]);
+                    tmpDic_Content.Add("##InputNameBtm4_2", Request.Form["##InputNameBtm4_2"].Split(',')[0]);
+                    tmpDic_Content.Add("##InputNameBtm1_1", Request.Form["##InputNameBtm1_1"].Split(',')[0]);
 
-                    tmpDic_Content.Add("##InputNameBtm1_1", b5.Split(',')[0]);
                     //將某張表的資料庫存成程式資料集
-                    DataSet tmpDataSet = new DataSet();
-                    tmpDataSet = FormatPayAttdataData(tmpDic_Content);
+                    DataSet tmpDataSet = FormatPayAttdataData(tmpDic_Content);
 
                     DBfun.InsertDataFromDataTable(tmpRptkey, tmpDataSet);
                     TranS.Complete();
@@ -296,13 +278,13 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         public string getactPayAttdata()
         {
             int acmYear = DBConver.ToInt(this.lbltsbYear.Text);
-            int assNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
+            int acmNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
             int acpPayYear = DBConver.ToInt(this.lbltsbPrePayYear.Text);
-            DropDownList ckLst1 = (FormView1.FindControl("ddlPrePay") as DropDownList);
-            int acmNo1 = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[0]);
-            int asdDueSeq = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[1]);
-            PrePay01 tsbPrePay0 = new PrePay01();
-            DataTable tmp_Data1 = tsbPrePay0.GetData_actPayAttData3(acmYear, assNo, acpPayYear, asdDueSeq, acmNo1);
+            DropDownList ddlPrePay = FormView1.FindControl("ddlPrePay") as DropDownList;
+            int acmNo1 = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[0]);
+            int acpPayNo = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[1]);
+            PrePay01 tmpPrePay01 = new PrePay01();
+            DataTable tmp_Data1 = tmpPrePay01.GetData_actPayAttData3(acmYear, acmNo, acpPayYear, acpPayNo, acmNo1);
             string tmp_HTML = "";
             string S1 = "\r\n<Table style='border: 1px  solid  #1C19FF; width: 600px;' border='1'>\r\n<tr>\r\n<td>附件資料</td>\r\n<td >\r\n@<input type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm1_1' value='原案簽准文件' />原案簽准文件<br>\r\n@<input type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm2_1' value='合約資料' />合約資料<br>\r\n@<input type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm3_1' value='經費計畫表' />經費計畫表\r\n@<input type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm4_1' value='繳費收據' />繳費收據<br>\r\n@<input type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm5_1' value='其他' />其他(<input type='text' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm5_2' size='50' value='' />)<br>\r\n</td>\r\n</tr>\r\n<tr>\r\n<td>備註</td>\r\n<td >\r\n@<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm2_1' value='入帳戶帳號：' />入帳戶帳號：<input type='text' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm2_2' value='' /><br>\r\n@<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm3_1' value='支票領取：' />支票領取：<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm3_2' value='自領' />自領<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm3_3' value='郵寄' />郵寄<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm3_4' value='領回轉發' />領回轉發\r\n@<input type='checkbox' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm4_1' value='現金：' />現金：<input type='text' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm4_2' size='8' style='text-align:right'    onFocus='this.select()' onkeypress='return check_Num()' value='' /><br>\r\n@受款人名稱：<input type='text' name='ctl12_GridView1_ctl03_DataList1_ctl00_DataList2_tm1_1' value='' /><br>\r\n</td>\r\n</tr>\r\n</Table>";
             if (tmp_Data1.Rows.Count > 0)
@@ -326,17 +308,17 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         protected void btnClear_Click(object sender, EventArgs e)
         {
             int acmYear = DBConver.ToInt(this.lbltsbYear.Text);
-            int assNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
+            int acmNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
             int acpPayYear = DBConver.ToInt(this.lbltsbPrePayYear.Text);
-            DropDownList ckLst1 = (FormView1.FindControl("ddlPrePay") as DropDownList);
-            int acmNo1 = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[0]);
-            int asdDueSeq = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[1]);
+            DropDownList ddlPrePay = FormView1.FindControl("ddlPrePay") as DropDownList;
+            int acmNo1 = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[0]);
+            int acpPayNo = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[1]);
             using (TransactionScope TranS = new System.Transactions.TransactionScope())
             {
                 try
                 {
-                    PrePay01 tsbPrePay0 = new PrePay01();
-                    tsbPrePay0.Delete_actPayAttData(acmYear, assNo, acpPayYear, asdDueSeq, acmNo1);
+                    PrePay01 tmpPrePay01 = new PrePay01();
+                    tmpPrePay01.Delete_actPayAttData(acmYear, acmNo, acpPayYear, acpPayNo, acmNo1);
 
                     JavaScriptExt.Alert("刪除成功，請重新點選列印");
                     TranS.Complete();
@@ -354,11 +336,11 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         public DataSet FormatPayAttdataData(Dictionary<string, string> tmpDic_Content)
         {
             int acmYear = DBConver.ToInt(this.lbltsbYear.Text);
-            int assNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
+            int acmNo = DBConver.ToInt(this.lbltsbApplyNo.Text);
             int acpPayYear = DBConver.ToInt(this.lbltsbPrePayYear.Text);
-            DropDownList ckLst1 = (FormView1.FindControl("ddlPrePay") as DropDownList);
-            int acmNo1 = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[0]);
-            int asdDueSeq = DBConver.ToInt(ckLst1.SelectedValue.ToString().Split('_')[1]);
+            DropDownList ddlPrePay = FormView1.FindControl("ddlPrePay") as DropDownList;
+            int acmNo1 = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[0]);
+            int acpPayNo = DBConver.ToInt(ddlPrePay.SelectedValue.Split('_')[1]);
 
             string S11_1 = @"<input   {@CHECKED}  type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm1_1' value='原案簽准文件' />原案簽准文件<br>";
             string S12_1 = @"<input   {@CHECKED}  type='checkbox' name='ctl12_GridView1_ctl02_DataList1_ctl00_DataList2_tm2_1' value='合約資料' />合約資料<br>";
@@ -402,22 +384,21 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             if (tmpDic_Content["##InputNameBtm1_1"] != null) S23_2 = S23_2.Replace("{@Value}", HttpUtility.HtmlEncode(tmpDic_Content["##InputNameBtm1_1"]));
             else S23_2 = S23_2.Replace("{@Value}", "");
 
-            string[] S1111 = { S11_1, S12_1, S13_1, S14_1, S15_1, S21_1, S22_1, S23_1, S23_2 };
-            PrePay01 tsbPrePay0 = new PrePay01();
-            DataTable D5 = tsbPrePay0.get_actPayAttDT();
+            string[] tmpHtmlRows = { S11_1, S12_1, S13_1, S14_1, S15_1, S21_1, S22_1, S23_1, S23_2 };
+            PrePay01 tmpPrePay01 = new PrePay01();
+            DataTable tmp_actPayAttDT = tmpPrePay01.get_actPayAttDT();
             DataSet DataSet1 = new DataSet();
-            DataTable DataTable1 = D5.Clone();
+            DataTable DataTable1 = tmp_actPayAttDT.Clone();
             DataTable1.TableName = "actPayAtt";
             int j = 1;
-            for (int i = 0; i < S1111.Length; i++)
+            for (int i = 0; i < tmpHtmlRows.Length; i++)
             {
-                string Dr1 = S1111[i].ToString();
                 DataRow dtRow = DataTable1.NewRow();
                 dtRow["acmYear"] = acmYear;
-                dtRow["acmNo"] = assNo;
+                dtRow["acmNo"] = acmNo;
                 dtRow["acmNo1"] = acmNo1;
                 dtRow["acpPayYear"] = acpPayYear;
-                dtRow["acpPayNo"] = asdDueSeq;
+                dtRow["acpPayNo"] = acpPayNo;
                 dtRow["acpPayNo1"] = 0;
                 if (i < 5)
                 {
@@ -427,7 +408,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     dtRow["atdNo"] = i + 1;
                     dtRow["atkName"] = "附件資料";
                     dtRow["atmName"] = "附件資料";
-                    dtRow["atdNameHtml"] = Dr1.ToString();
+                    dtRow["atdNameHtml"] = tmpHtmlRows[i];
                 }
                 else
                 {
@@ -437,7 +418,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     dtRow["atdNo"] = j;
                     dtRow["atkName"] = "備註";
                     dtRow["atmName"] = "備註";
-                    dtRow["atdNameHtml"] = Dr1.ToString();
+                    dtRow["atdNameHtml"] = tmpHtmlRows[i];
                     j++;
                 }
 
