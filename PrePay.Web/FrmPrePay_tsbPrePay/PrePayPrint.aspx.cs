@@ -149,11 +149,11 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     else
                     {
                         //mod=Q
-                        var titles = sl["mnuMode"].ToString().Split('&');
-                        string tmp = titles.Where(x => x.Contains("mod")).ToList()[0];
-                        if (tmp.Length > 0)
+                        var ModeArray = sl["mnuMode"].ToString().Split('&');
+                        string ModeVar = ModeArray.Where(x => x.Contains("mod")).ToList()[0];
+                        if (ModeVar.Length > 0)
                         {
-                            Mod = tmp.Split('=')[1].ToString();
+                            Mod = ModeVar.Split('=')[1];
                         }
                     }
                 }
@@ -173,9 +173,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             {
                 //一次取出這個分配保留作業的主要資料
                 DataTable dt = new PrePayBase01().getData_PrePayModify02DTO(Keys.BtsbYear, Keys.BtsbApplyNo, Keys.BtsbDecideNo, Keys.CtsbPrePayNo);
-                tmpLS_PrePayModify02DTO = (List<PrePayModify02DTO>)dt.ToList<PrePayModify02DTO>();
-
-                DataTable tmpDT =shareFunction01.DataToEntity. LinqQueryToDataTable<PrePayModify02DTO>(tmpLS_PrePayModify02DTO);
+                tmpLS_PrePayModify02DTO = dt.ToList<PrePayModify02DTO>();
             }
         }
 
@@ -207,8 +205,8 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 string strKeys = QueryString.GetValue<string, string>("Keys");
                 if (string.IsNullOrEmpty(strKeys) == false)
                 {
-                    Keys = (strKeys).GetDeserializeData<tsbPrePay>();
-                    KeysOld = (strKeys).GetDeserializeData<tsbPrePay>();
+                    Keys = strKeys.GetDeserializeData<tsbPrePay>();
+                    KeysOld = strKeys.GetDeserializeData<tsbPrePay>();
                 }
 
             }
@@ -223,7 +221,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         {
 
             DataTable dt = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
-            PrePayModify01DTO = dt.ToList<PrePayModify01DTO>().ToList();
+            PrePayModify01DTO = dt.ToList<PrePayModify01DTO>();
             FormView1.DataSource = PrePayModify01DTO;
             FormView1.DataBind();
         }
@@ -315,7 +313,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 DataTable dt = new PrePayBase01().Chk_HavetsbInspect(dticket.CtsbYear, dticket.CtsbApplyNo, dticket.CtsbDecideNo);
                 if (dt.Rows.Count > 0)
                 {
-                    List<tsbInspectDTO> tmp = dt.ToList<tsbInspectDTO>().ToList();
+                    List<tsbInspectDTO> tmp = dt.ToList<tsbInspectDTO>();
                     int count = 0;
                     foreach (PrePayModify02DTO tmpinfo in tmpLS_PrePayModify02DTO)
                     {
@@ -339,7 +337,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 {
                     //全部都有資料
                     string fileName = "ReportPrePay01";
-                    if (((Button)sender).ClientID.ToString() == "btnExcel")
+                    if (((Button)sender).ClientID == "btnExcel")
                         ExcelHelper.ShowExcelObj.ShowExcel(dtExcel, fileName + ".xls", null, true);
                     else
                         ExcelHelper.ShowExcelObj.ShowExcel(dtExcel, fileName + "P.xls", null, true);
@@ -398,10 +396,10 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     else
                         Row["tsbMemo"] = dticket.BtsbMemo == null ? "" : dticket.BtsbMemo;
 
-                    var divi = new System.Globalization.TaiwanCalendar();
-                    int year = divi.GetYear(Convert.ToDateTime(dticket.AtsbMarkDate));
-                    int month = divi.GetMonth(Convert.ToDateTime(dticket.AtsbMarkDate));
-                    int daysInMonth = divi.GetDaysInMonth(year, month);
+                    var taiwanCalendar = new System.Globalization.TaiwanCalendar();
+                    int year = taiwanCalendar.GetYear(Convert.ToDateTime(dticket.AtsbMarkDate));
+                    int month = taiwanCalendar.GetMonth(Convert.ToDateTime(dticket.AtsbMarkDate));
+                    int daysInMonth = taiwanCalendar.GetDaysInMonth(year, month);
                     Row["CtsbMarkDate"] = year + "年" + month + "月" + daysInMonth + "日";
                     Row["TotalMoney"] = totalMoney.ToString();
                     Row["AtsbYear"] = dticket.CtsbYear;
@@ -411,7 +409,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 {
                     //全部都有資料
                     string tmpFile = "ReportPrePay02";
-                    if (((Button)sender).ClientID.ToString() == "btnExcel")
+                    if (((Button)sender).ClientID == "btnExcel")
                         ExcelHelper.ShowExcelObj.ShowExcel(dtExcel, tmpFile + ".xls", null, true);
                     else
                         ExcelHelper.ShowExcelObj.ShowExcel(dtExcel, tmpFile + "P.xls", null, true);
