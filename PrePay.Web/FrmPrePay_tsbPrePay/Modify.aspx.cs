@@ -56,8 +56,6 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
     public partial class Modify : basePage
     {
         #region 公用變數...
-        private PrePay.Domain.DTOs.tsbPrePayDTO _tsbPrePayDTO;
-
         private List<tsbPrePayDTO> tmpLS_tsbPrePayDTO;
         private List<tsbPrePayDtlDTO> tmpLS_tsbPrePayDtlDTO;
         private List<tsbPrePayDtlDTO> tmpLS_tsbPrePayDtlDTO2;
@@ -165,12 +163,12 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     else
                     {
                         string[] MnuMode = tmpSL["mnuMode"].ToString().Split('&');
-                        string[] MnuModeType = MnuMode.Where(x => x.Contains("mod")).ToList().ToArray();
-                        string QeuryString_MnuModeType = MnuModeType[0];
+                        string[] MnuModeType = MnuMode.Where(x => x.Contains("mod")).ToArray();
+                        string ModeVar = MnuModeType[0];
 
-                        if (QeuryString_MnuModeType.Length > 0)
+                        if (ModeVar.Length > 0)
                         {
-                            Mod = QeuryString_MnuModeType.Split('=')[1].ToString();
+                            Mod = ModeVar.Split('=')[1];
                         }
                     }
                 }
@@ -371,7 +369,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             {
                 DataTable _changeData = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
 
-                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData).ToList();
+                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData);
 
                 int _CtsbPrePayNo = new tsbPrePayTBase01().getMaxPrePayNo(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayYear);
 
@@ -397,7 +395,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             {
                 DataTable _changeData = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, 0);
 
-                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData).ToList();
+                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData);
 
                 int _CtsbPrePayNo = new tsbPrePayTBase01().getMaxPrePayNo(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayYear);
 
@@ -423,7 +421,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             {
                 DataTable _changeData = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
 
-                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData).ToList();
+                PrePayModify01DTO = shareFunction01.DataToEntity.ToList<PrePayModify01DTO>(_changeData);
             }
 
             //如果沒有相關資料
@@ -619,9 +617,6 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         #region 按鈕事件...
         protected void btnSave_Click(object sender, EventArgs e)
         {
-            Dictionary<string, string> tmpDI = new Dictionary<string, string>();
-            Panel2.GetControlsValue(tmpDI);
-
             Dictionary<string, string> tmpDIM = new Dictionary<string, string>();
             FormView1.GetControlsValue(tmpDIM);
 
@@ -687,7 +682,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                 }
 
                                 tmpLS_tsbPrePayDtlDTO = new List<tsbPrePayDtlDTO>();
-                                List<tsbPrePayDtlDTO> _tmpPrePayDTO = new List<tsbPrePayDtlDTO>();
+                                List<tsbPrePayDtlDTO> _tmpPrePayDtlDTO = new List<tsbPrePayDtlDTO>();
                                 foreach (PrePayModify02DTO item in tmpLS_PrePayModify02DTO)
                                 {
                                     tsbPrePayDtlDTO tmpdata = new tsbPrePayDtlDTO();
@@ -730,7 +725,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                     }
                                     #endregion
                                     tmpLS_tsbPrePayDtlDTO.Add(tmpdata);
-                                    _tmpPrePayDTO.Add(tmpdata);
+                                    _tmpPrePayDtlDTO.Add(tmpdata);
                                 }
 
                                 //新增業務明細
@@ -748,7 +743,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                         shareFunction01.fun08.Add_AP_APV(ttsbPrePayDtlDTO);
                                     }
                                 }
-                                foreach (tsbPrePayDtlDTO item in _tmpPrePayDTO)
+                                foreach (tsbPrePayDtlDTO item in _tmpPrePayDtlDTO)
                                 {
                                     if (UseTriggerCopy.Equals("0"))
                                     {
@@ -1366,7 +1361,7 @@ setTimeout(function(){
                             if (ex.InnerException != null)
                             {
                                 ex = ex.InnerException;
-                                ErrorMsg += DBConver.ToErrorMsg((ex).Message);
+                                ErrorMsg += DBConver.ToErrorMsg(ex.Message);
                             }
                             else
                             {
@@ -1527,7 +1522,7 @@ setTimeout(function(){
                     if (ex.InnerException != null)
                     {
                         ex = ex.InnerException;
-                        ErrorMsg += DBConver.ToErrorMsg((ex).Message);
+                        ErrorMsg += DBConver.ToErrorMsg(ex.Message);
                     }
                     else
                     {
@@ -1563,7 +1558,7 @@ setTimeout(function(){
 
             //明細資料
             int tsbApplySeq = ConverInt(tmpDI["EtsbApplySeq"].ToString());
-            int tsbDecideSeq = ConverInt(ddlApplyDtlData.SelectedValue.ToString());
+            int tsbDecideSeq = ConverInt(ddlApplyDtlData.SelectedValue);
 
             decimal MaxPayMoney = DBConver.ToDecimal(tmpDI["tsbMoney"]);
             decimal tsbMoney = DBConver.ToDecimal(tmpDI["tsbMoney1"]);
@@ -1576,7 +1571,7 @@ setTimeout(function(){
             else
             {
                 PrePayModify02DTO tmpApplyDtl = tmpLS_PrePayModify02DTO.Where(x => x.BtsbYear == ConverInt(Session["default_Year"].ToString()) & x.BtsbApplyNo == ConverInt(tmpDIM["AtsbApplyNo"].ToString()) &
-                   x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue.ToString())).FirstOrDefault();
+                   x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue)).FirstOrDefault();
                 if (tmpApplyDtl != null)
                 {
                     JavaScriptExt.Alert("已新增該筆資料，不可重複新增");
@@ -1612,12 +1607,12 @@ setTimeout(function(){
                     #region
 
                     string Temp = RdbCPayKind.SelectedValue;
-                    if (Temp.ToString().Equals("1"))
+                    if (Temp.Equals("1"))
                     {
                         tmpinfo.AtsbProdVisaKind = "1";
                         tmpinfo.AisEtcPayment = "0";
                     }
-                    else if (Temp.ToString().Equals("2"))
+                    else if (Temp.Equals("2"))
                     {
                         tmpinfo.AtsbProdVisaKind = "0";
                         tmpinfo.AisEtcPayment = "1";
@@ -1690,7 +1685,7 @@ setTimeout(function(){
             FormView1.GetControlsValue(tmpDIM);
 
             PrePayModify02DTO tmpApplyDtl = tmpLS_PrePayModify02DTO.Where(x => x.BtsbYear == ConverInt(Session["default_Year"].ToString()) & x.BtsbApplyNo == ConverInt(tmpDIM["AtsbApplyNo"].ToString()) &
-                   x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue.ToString())).FirstOrDefault();
+                   x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue)).FirstOrDefault();
             if (tmpApplyDtl == null)
             {
                 JavaScriptExt.Alert("尚未選擇要修改的項目");
@@ -1754,7 +1749,7 @@ setTimeout(function(){
 
             string tmpExchNoMsg = "";
             IEnumerable<PrePayModify02DTO> result1 = tmpLS_PrePayModify02DTO.Where(x => x.BtsbYear == ConverInt(Session["default_Year"].ToString()) & x.BtsbApplyNo == ConverInt(tmpDIM["AtsbApplyNo"].ToString()) &
-                  x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue.ToString()));
+                  x.BtsbApplySeq == ConverInt(tmpDI["EtsbApplySeq"].ToString()) & x.BtsbDecideNo == ConverInt(tmpDIM["BtsbDecideNo"].ToString()) & x.BtsbDecideSeq == ConverInt(ddlApplyDtlData.SelectedValue));
 
             PrePayModify02DTO _PrePayModify02DTO = result1.FirstOrDefault();
 
@@ -1840,11 +1835,11 @@ setTimeout(function(){
                         txtCtsbMoneyT.Text = result.Sum(x => ConverMoney(x.BtsbMoney)).ToString();
                         #endregion
                         //呼叫刪除支付檔
-                        PrePay.DAT.PrePay01 _PayVisaData = new PrePay.DAT.PrePay01();
+                        PrePay.DAT.PrePay01 _PrePay01 = new PrePay.DAT.PrePay01();
 
                         //call刪除支付傳票
                         if (DBConver.ToInt(_PrePayModify02DTO.BtsbPayNoMapping) > 0)
-                            _PayVisaData.Delete_actPayAttData(_PrePayModify02DTO.BtsbYear, _PrePayModify02DTO.BtsbApplyNo, _PrePayModify02DTO.BtsbPrePayYear, DBConver.ToInt(_PrePayModify02DTO.BtsbPayNoMapping), _PrePayModify02DTO.BtsbDecideSeq);
+                            _PrePay01.Delete_actPayAttData(_PrePayModify02DTO.BtsbYear, _PrePayModify02DTO.BtsbApplyNo, _PrePayModify02DTO.BtsbPrePayYear, DBConver.ToInt(_PrePayModify02DTO.BtsbPayNoMapping), _PrePayModify02DTO.BtsbDecideSeq);
 
                         GridView1.DataSource = result;
                         GridView1.DataBind();
@@ -1905,10 +1900,8 @@ setTimeout(function(){
                     return tmpValue;
                 else
                 {
-                    String rvalue="";
                     var tmpddl = form1.FindControl(tmpddlName) as System.Web.UI.WebControls.DropDownList;
-                    rvalue = tmpddl.Items.FindByValue(tmpValue).Text.Replace("]", "").Replace("[", "");
-                    return rvalue;
+                    return tmpddl.Items.FindByValue(tmpValue).Text.Replace("]", "").Replace("[", "");
                 }
             }
         }
@@ -1926,9 +1919,9 @@ setTimeout(function(){
             string[] ArrayData;
             ArrayData = tmpDate.ToString().Split('/');
 
-            if (ArrayData[0].Length == 4 && ArrayData[0].ToString() != "0001")
+            if (ArrayData[0].Length == 4 && ArrayData[0] != "0001")
             {
-                ArrayData[0] = (StrFun.atoi(ArrayData[0].ToString())-1911).ToString();
+                ArrayData[0] = (StrFun.atoi(ArrayData[0])-1911).ToString();
                 return ArrayData[0] + "/" + ArrayData[1] + "/" + ArrayData[2];
             }
             else
@@ -1937,7 +1930,7 @@ setTimeout(function(){
 
         public int ConverInt(Object tmpObj)
         {
-            return (StrFun.atoi(tmpObj));
+            return StrFun.atoi(tmpObj);
         }
 
         public decimal ConverMoney(Object tmpObj)
@@ -1960,9 +1953,6 @@ setTimeout(function(){
 
         public tsbPrePayDTO GetData(PrePayModify01DTO tmpPrePayModify01DTO = null)
         {
-            Dictionary<string, string> tmpDI = new Dictionary<string, string>();
-            Panel2.GetControlsValue(tmpDI);
-
             Dictionary<string, string> tmpDIM = new Dictionary<string, string>();
             FormView1.GetControlsValue(tmpDIM);
 
@@ -1998,12 +1988,12 @@ setTimeout(function(){
                 #region
 
                 string Temp = RdbCPayKind.SelectedValue;
-                if (Temp.ToString().Equals("1"))
+                if (Temp.Equals("1"))
                 {
                     _tDATA.tsbProdVisaKind = "1";
                     _tDATA.isEtcPayment = "0";
                 }
-                else if (Temp.ToString().Equals("2"))
+                else if (Temp.Equals("2"))
                 {
                     _tDATA.tsbProdVisaKind = "0";
                     _tDATA.isEtcPayment = "1";
@@ -2047,12 +2037,12 @@ setTimeout(function(){
                 #region
 
                 string Temp = RdbCPayKind.SelectedValue;
-                if (Temp.ToString().Equals("1"))
+                if (Temp.Equals("1"))
                 {
                     _tDATA.tsbProdVisaKind = "1";
                     _tDATA.isEtcPayment = "0";
                 }
-                else if (Temp.ToString().Equals("2"))
+                else if (Temp.Equals("2"))
                 {
                     _tDATA.tsbProdVisaKind = "0";
                     _tDATA.isEtcPayment = "1";
