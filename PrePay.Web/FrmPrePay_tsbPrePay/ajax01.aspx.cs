@@ -26,7 +26,6 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             int tsbApplyNo = 0;
             int tsbDecideNo = 0;
             int tsbDecideSeq = 0;
-            string XMLRetData = "";
             if (Request["ApplyNo"] != null)
                 tsbApplyNo = StrFun.atoi(Request["ApplyNo"]);
             if (Request["DecideNo"] != null)

@@ -112,7 +112,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             string SentVisaDataToAccSys = ConfigurationManager.AppSettings["SentVisaDataToAccSys"].ToString();
             bool InsertOAFlag = false;
             DataTable tmpData = new PrePayBase01().getData_PrePayModify02DTO(tsbYear, tsbApplyNo, tsbDecideNo, tsbPrePayNo);
-            List<PrePayModify02DTO> tmpPrePayModify02DTO = DataToEntity.ToList<PrePayModify02DTO>(tmpData).Cast<PrePayModify02DTO>().ToList();//取得支用核定跟核定明細資料
+            List<PrePayModify02DTO> tmpPrePayModify02DTO = DataToEntity.ToList<PrePayModify02DTO>(tmpData);//取得支用核定跟核定明細資料
             //交換帳務轉出
             if (SentVisaDataToAccSys == "1")
             {

@@ -141,19 +141,19 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                 hdfMenuID.Value = MenuID;
                 if (MenuID != null)
                 {
-                    SortedList gpd = SysDataDT.GetMenuModeDT(MenuID, null);
-                    if (String.IsNullOrEmpty(gpd["PK_MnuNo"] + ""))
+                    SortedList tmpSL = SysDataDT.GetMenuModeDT(MenuID, null);
+                    if (String.IsNullOrEmpty(tmpSL["PK_MnuNo"] + ""))
                     {
                         ToolsFun.WebMsgFun.Show("您沒有權限進入此單元。");
                         Response.End();  // 回傳至首頁index.aspx
                     }
                     else // 取得Mod
                     {
-                        string[] ModeArray = gpd["mnuMode"].ToString().Split('&');
+                        string[] ModeArray = tmpSL["mnuMode"].ToString().Split('&');
                         var ModeVar = ModeArray.Where(x => x.Contains("mod")).ToList()[0];
                         if (ModeVar.Length > 0)
                         {
-                            Mod = ModeVar.Split('=')[1].ToString();
+                            Mod = ModeVar.Split('=')[1];
                         }
                     }
                 }
@@ -241,7 +241,6 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         // 繫結表格後呼叫
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-            GridView tmpGridView = (GridView)sender;
             GridViewRow gvr = e.Row;
             tsbPrePayDTO tmprow = gvr.DataItem as tsbPrePayDTO;  // 注意，需換成 DTO
 
@@ -290,7 +289,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                     + tmprow.CtsbPrePayNo + "_"
                     + tmprow.CtsbPrePayYear;
 
-                gvr.SetControlToolTip(tmpToolTip.ToString());
+                gvr.SetControlToolTip(tmpToolTip);
             }
         }
 
@@ -400,7 +399,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         {
             ddlAtsbPlanCode.Items.Clear();
             ddlAtsbPlanCode.Enabled = true;  //20210211勿刪
-            int? tmpSelectYear = (ToolsFun.StrFun.atoi(Session["default_Year"]));
+            int? tmpSelectYear = ToolsFun.StrFun.atoi(Session["default_Year"]);
             var ls_plnPlanCode = _codePlanCodeService.SelectAllData().Where(x => x.codCodeVer == tmpSelectYear).ToList();
 
             ddlAtsbPlanCode.Items.Add(new ListItem("....................", ""));
@@ -485,7 +484,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         public string PlanCodeFormat(string tsbPlanCode,string BgtYear)
         {
             int intYear = StrFun.atoi(Session["default_Year"]);
-            int tmpBgtYear = (ToolsFun.StrFun.atoi(BgtYear));
+            int tmpBgtYear = ToolsFun.StrFun.atoi(BgtYear);
             if (tsbPlanCode.Equals("")) return "";
             else
             {
