@@ -633,7 +633,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
             Dictionary<string, string> payitem = new Dictionary<string, string>();
 
             string CheckExchNoDataKeyMsg = "";
-            bool ChekMoneyBTZero = false;
+            bool InsertOAFlag = false;
 
             //基本條件檢查
             if (ConverMoney(tmpDIM["CtsbMoney"].ToString()) > ConverMoney(tmpDIM["BtsbMoney"].ToString()))
@@ -670,7 +670,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                 {
                                     if (DBConver.ToInt(_tsbPrePayDTO.tsbProdVisaKind) + DBConver.ToInt(_tsbPrePayDTO.isEtcPayment) == 0)
                                     {
-                                        ChekMoneyBTZero = true;
+                                        InsertOAFlag = true;
                                     }
 
                                     tmpLS_tsbPrePayDTO = new List<tsbPrePayDTO>();
@@ -916,7 +916,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                             DB.ActToOldAcc.BIZ.PayVisaToAccData.DeleteAccVisaData(tmpInfo.tsbYear, tmpInfo.tsbApplyNo, _SearchKey ?? tmpInfo.tsbDecideSeq, tmpInfo.tsbDecideSeq, tmpInfo.tsbYear
                                                     , DBConver.ToInt(tmpInfo.tsbPayNoMapping), DBConver.ToInt(tmpInfo.tsbPayNoMapping), 0, ref cmd, ref conn, ref tran);
 
-                                            if (ChekMoneyBTZero)
+                                            if (InsertOAFlag)
                                             {
                                                 //檢查傳票
                                                 int Action_Type = 0;
@@ -953,7 +953,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
 
                                     if (DBConver.ToInt(_tsbPrePayDTO.tsbProdVisaKind) + DBConver.ToInt(_tsbPrePayDTO.isEtcPayment) == 0)
                                     {
-                                        ChekMoneyBTZero = true;
+                                        InsertOAFlag = true;
                                     }
 
                                     tmpLS_tsbPrePayDTO = new List<tsbPrePayDTO>();
@@ -1273,7 +1273,7 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
                                             DB.ActToOldAcc.BIZ.PayVisaToAccData.DeleteAccVisaData(tmpInfo.tsbYear, tmpInfo.tsbApplyNo, _SearchKey ?? tmpInfo.tsbDecideSeq, tmpInfo.tsbDecideSeq, tmpInfo.tsbYear
                                                     , DBConver.ToInt(tmpInfo.tsbPayNoMapping), DBConver.ToInt(tmpInfo.tsbPayNoMapping), 0, ref cmd, ref conn, ref tran);
 
-                                            if (ChekMoneyBTZero)
+                                            if (InsertOAFlag)
                                             {
                                                 //檢查傳票
                                                 int Action_Type = 0;

@@ -125,8 +125,8 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
 
             if (!IsPostBack)
             {
-                DataTable sd = new PrePayBase01().getData_PrePayModify02DTO(Keys.BtsbYear, Keys.BtsbApplyNo, Keys.BtsbDecideNo, Keys.CtsbPrePayNo);
-                tmpLS_PrePayModify02DTO = DataToEntity.ToList<PrePayModify02DTO>(sd);
+                DataTable dt = new PrePayBase01().getData_PrePayModify02DTO(Keys.BtsbYear, Keys.BtsbApplyNo, Keys.BtsbDecideNo, Keys.CtsbPrePayNo);
+                tmpLS_PrePayModify02DTO = DataToEntity.ToList<PrePayModify02DTO>(dt);
             }
         }
 
@@ -198,8 +198,8 @@ namespace PrePay.Web.FrmPrePay_tsbPrePay
         /// <param name="pKeys"></param>
         public void ReLoad(tsbPrePay pKeys = null)
         {
-            DataTable sd = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
-            PrePayModify01DTO = DataToEntity.ToList<PrePayModify01DTO>(sd);
+            DataTable dt = new PrePayBase01().getData_PrePayModify01DTO(pKeys.BtsbYear, pKeys.BtsbApplyNo, pKeys.BtsbDecideNo, pKeys.CtsbPrePayNo);
+            PrePayModify01DTO = DataToEntity.ToList<PrePayModify01DTO>(dt);
             FormView1.DataSource = PrePayModify01DTO;
             FormView1.DataBind();
         }
